@@ -1,0 +1,404 @@
+using DalsaNor.Models;
+using Newtonsoft.Json;
+using System.Net.Http;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalsaNor.Views
+{
+    public partial class LeaveManageTabbedPag : TabbedPage
+    {
+        /// <summary>
+        /// Builds all four tabs in code; templates need their parent chain assigned before use.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Title = "Leave Management";
+
+            Logout = new ToolbarItem { IconImageSource = "logout.png" };
+            Logout.Clicked += Logout_Clicked;
+            ToolbarItems.Add(Logout);
+
+            // Application tab
+            FromDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            FromDatePicker.DateSelected += OnDateSelected;
+
+            ToDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            ToDatePicker.SetBinding(DatePicker.MinimumDateProperty, new Binding("Date", source: FromDatePicker));
+            ToDatePicker.DateSelected += OnDateSelected;
+
+            Reason = new Editor
+            {
+                Placeholder = "Enter Reason for Leave Application.",
+                HeightRequest = 100,
+                WidthRequest = 300
+            };
+
+            var applicationGrid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = GridLength.Star },
+                    new ColumnDefinition { Width = GridLength.Star }
+                }
+            };
+            applicationGrid.Children.Add(new Label
+            {
+                Text = "From Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 0);
+            applicationGrid.Children.Add(FromDatePicker, 1, 0);
+            applicationGrid.Children.Add(new Label
+            {
+                Text = "To Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 1);
+            applicationGrid.Children.Add(ToDatePicker, 1, 1);
+            applicationGrid.Children.Add(new Label
+            {
+                Text = "Leave Duration :",
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+                TextColor = Color.Blue,
+                FontAttributes = FontAttributes.Bold
+            }, 0, 2);
+            applicationGrid.Children.Add(new Label
+            {
+                Text = "Reason :",
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+                TextColor = Color.Blue,
+                FontAttributes = FontAttributes.Bold
+            }, 0, 3);
+            applicationGrid.Children.Add(Reason, 1, 3);
+
+            btnLeavepost = new Button
+            {
+                Text = "Leave Post",
+                FontAttributes = FontAttributes.Bold,
+                BackgroundColor = Color.Purple,
+                TextColor = Color.White,
+                CornerRadius = 10,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Button))
+            };
+            btnLeavepost.Clicked += btnLeavepost_clicked;
+
+            var applicationStack = new StackLayout();
+            applicationStack.Children.Add(applicationGrid);
+            applicationStack.Children.Add(btnLeavepost);
+
+            var applicationFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10),
+                Content = applicationStack
+            };
+
+            var applicationPage = new ContentPage
+            {
+                Title = "Application",
+                Content = applicationFrame
+            };
+            Children.Add(applicationPage);
+
+            // Balance tab
+            MyLeaveBalList = new ListView
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.Default
+            };
+
+            var balanceStack = new StackLayout();
+            var balanceFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10)
+            };
+            var balancePage = new ContentPage { Title = "Balance" };
+
+            var balanceTemplateLoader = new LeaveBalanceTemplate { root = this };
+            var balanceTemplate = new DataTemplate(balanceTemplateLoader.LoadDataTemplate);
+            balanceTemplateLoader.parentValues = new object[] { balanceTemplate, MyLeaveBalList, balanceStack, balanceFrame, balancePage, this };
+            MyLeaveBalList.ItemTemplate = balanceTemplate;
+
+            balanceStack.Children.Add(MyLeaveBalList);
+            balanceFrame.Content = balanceStack;
+            balancePage.Content = balanceFrame;
+            Children.Add(balancePage);
+
+            // Status tab
+            var statusPage = new ContentPage
+            {
+                Title = "Status",
+                Resources = new ResourceDictionary
+                {
+                    { "DatetimeToStringConverter", new ClsDatetimeToStringConverter() },
+                    { "PunchstatusConverter", new ClsPunchstatusConverter() },
+                    { "VisibilityConverter", new ClsVisibilityConverter() }
+                }
+            };
+
+            radPending = new RadioButton { GroupName = "LvStatus", Content = "Pending" };
+            radApproved = new RadioButton { GroupName = "LvStatus", Content = "Approved" };
+            radNotApproved = new RadioButton { GroupName = "LvStatus", Content = "Not Approved" };
+            radAll = new RadioButton { GroupName = "LvStatus", Content = "All" };
+
+            startDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            startDatePicker.DateSelected += OnDateSelected;
+
+            endDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            endDatePicker.SetBinding(DatePicker.MinimumDateProperty, new Binding("Date", source: startDatePicker));
+            endDatePicker.DateSelected += OnDateSelected;
+
+            var statusFilterGrid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }
+                }
+            };
+            statusFilterGrid.Children.Add(radPending, 0, 0);
+            statusFilterGrid.Children.Add(radApproved, 1, 0);
+            statusFilterGrid.Children.Add(radNotApproved, 0, 1);
+            statusFilterGrid.Children.Add(radAll, 1, 1);
+            statusFilterGrid.Children.Add(new Label
+            {
+                Text = "Start Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 2);
+            statusFilterGrid.Children.Add(startDatePicker, 1, 2);
+            statusFilterGrid.Children.Add(new Label
+            {
+                Text = "End Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 3);
+            statusFilterGrid.Children.Add(endDatePicker, 1, 3);
+
+            btnSearch = new Button
+            {
+                CornerRadius = 20,
+                Text = "View",
+                BackgroundColor = Color.Purple,
+                TextColor = Color.White,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button)),
+                WidthRequest = 50
+            };
+            btnSearch.Clicked += btnSearch_Clicked;
+
+            var statusButtonGrid = new Grid
+            {
+                Padding = new Thickness(10, 0, 10, 0),
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = new GridLength(50) }
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }
+                }
+            };
+            statusButtonGrid.Children.Add(btnSearch, 0, 0);
+
+            var statusFilterStack = new StackLayout();
+            statusFilterStack.Children.Add(statusFilterGrid);
+            statusFilterStack.Children.Add(statusButtonGrid);
+
+            var statusFilterFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10),
+                Content = statusFilterStack
+            };
+
+            var statusStack = new StackLayout();
+            statusStack.Children.Add(statusFilterFrame);
+
+            LvStatusList = new ListView
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.None
+            };
+
+            var statusListStack = new StackLayout();
+            var statusListFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10)
+            };
+
+            var statusTemplateLoader = new LeaveStatusTemplate { root = this };
+            var statusTemplate = new DataTemplate(statusTemplateLoader.LoadDataTemplate);
+            statusTemplateLoader.parentValues = new object[] { statusTemplate, LvStatusList, statusListStack, statusListFrame, statusStack, statusPage, this };
+            LvStatusList.ItemTemplate = statusTemplate;
+
+            statusListStack.Children.Add(LvStatusList);
+            statusListFrame.Content = statusListStack;
+            statusStack.Children.Add(statusListFrame);
+            statusPage.Content = statusStack;
+            Children.Add(statusPage);
+
+            // Request tab
+            LeaveRequest = new ContentPage
+            {
+                Title = "Request",
+                Resources = new ResourceDictionary
+                {
+                    { "DatetimeToStringConverter", new ClsDatetimeToStringConverter() },
+                    { "PunchstatusConverter", new ClsPunchstatusConverter() },
+                    { "VisibilityConverter", new ClsVisibilityConverter() }
+                }
+            };
+
+            radReqPending = new RadioButton { GroupName = "LvStatus", Content = "Pending" };
+            radReqApproved = new RadioButton { GroupName = "LvStatus", Content = "Approved" };
+            radReqNotApproved = new RadioButton { GroupName = "LvStatus", Content = "Not Approved" };
+            radReqAll = new RadioButton { GroupName = "LvStatus", Content = "All" };
+
+            startReqDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            startReqDatePicker.DateSelected += OnDateSelected;
+
+            endReqDatePicker = new DatePicker { Format = "dd-MMM-yyyy", Margin = new Thickness(0, 0, 0, 0) };
+            endReqDatePicker.SetBinding(DatePicker.MinimumDateProperty, new Binding("Date", source: startReqDatePicker));
+            endReqDatePicker.DateSelected += OnDateSelected;
+
+            var requestFilterGrid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }
+                }
+            };
+            requestFilterGrid.Children.Add(radReqPending, 0, 0);
+            requestFilterGrid.Children.Add(radReqApproved, 1, 0);
+            requestFilterGrid.Children.Add(radReqNotApproved, 0, 1);
+            requestFilterGrid.Children.Add(radReqAll, 1, 1);
+            requestFilterGrid.Children.Add(new Label
+            {
+                Text = "Start Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 2);
+            requestFilterGrid.Children.Add(startReqDatePicker, 1, 2);
+            requestFilterGrid.Children.Add(new Label
+            {
+                Text = "End Date:",
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
+            }, 0, 3);
+            requestFilterGrid.Children.Add(endReqDatePicker, 1, 3);
+
+            btnReqSearch = new Button
+            {
+                CornerRadius = 20,
+                Text = "View",
+                BackgroundColor = Color.Purple,
+                TextColor = Color.White,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button)),
+                WidthRequest = 50
+            };
+            btnReqSearch.Clicked += btnReqSearch_Clicked;
+
+            var requestButtonGrid = new Grid
+            {
+                Padding = new Thickness(10, 0, 10, 0),
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = new GridLength(50) }
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }
+                }
+            };
+            requestButtonGrid.Children.Add(btnReqSearch, 0, 0);
+
+            var requestFilterStack = new StackLayout();
+            requestFilterStack.Children.Add(requestFilterGrid);
+            requestFilterStack.Children.Add(requestButtonGrid);
+
+            var requestFilterFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10),
+                Content = requestFilterStack
+            };
+
+            var requestStack = new StackLayout();
+            requestStack.Children.Add(requestFilterFrame);
+
+            PunchRequestList = new ListView
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.None
+            };
+
+            var requestListStack = new StackLayout();
+            var requestListFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10)
+            };
+            var requestOuterFrame = new Frame
+            {
+                CornerRadius = 10,
+                BackgroundColor = Color.LightYellow,
+                BorderColor = Color.Black,
+                Padding = new Thickness(10)
+            };
+
+            var requestTemplateLoader = new PunchRequestTemplate { root = this };
+            var requestTemplate = new DataTemplate(requestTemplateLoader.LoadDataTemplate);
+            requestTemplateLoader.parentValues = new object[] { requestTemplate, PunchRequestList, requestListStack, requestListFrame, requestStack, requestOuterFrame, LeaveRequest, this };
+            PunchRequestList.ItemTemplate = requestTemplate;
+
+            requestListStack.Children.Add(PunchRequestList);
+            requestListFrame.Content = requestListStack;
+            requestStack.Children.Add(requestListFrame);
+            requestOuterFrame.Content = requestStack;
+            LeaveRequest.Content = requestOuterFrame;
+            Children.Add(LeaveRequest);
+        }
+    }
+}
