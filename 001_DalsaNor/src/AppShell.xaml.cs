@@ -39,7 +39,7 @@ namespace DalsaNor
         {
             if (System.IO.File.Exists(GlobalVariables.FileUser))
             {
-                DC_UserMaster _dc_UserMaster = new DC_UserMaster();
+                Logindata _dc_UserMaster = new Logindata();
                 _dc_UserMaster.USMA_UserName = System.IO.File.ReadAllText(GlobalVariables.FileUser);
                 _dc_UserMaster.USMA_UserPassword = System.IO.File.ReadAllText(GlobalVariables.FilePwd);
                 var json = JsonConvert.SerializeObject(_dc_UserMaster);
@@ -47,7 +47,7 @@ namespace DalsaNor
                 HttpClient client = new HttpClient();
                 var response = await client.PostAsync(GlobalVariables.ApiUrl + "/Login", content);
                 var responseString = await response.Content.ReadAsStringAsync();
-                var data = JsonConvert.DeserializeObject<List<DC_UserMaster>>(responseString);
+                var data = JsonConvert.DeserializeObject<List<Logindata>>(responseString);
                 GlobalVariables.IsGeoFencingCheck = "Y";
                 if (data[0].status == "Yes")
                 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 
-using DalsaNor.ViewModel;
 using DalsaNor.Services;
 using DalsaNor.Models;
 using static DalsaNor.Models.ItemList;

@@ -92,7 +92,7 @@ namespace DalsaNor.Views
             try
             {
                 string Uri = GlobalVariables.ApiUrl + "/Login";
-                var _DCUserMaster = new DC_UserMaster()
+                var _DCUserMaster = new Logindata()
                 {
                     USMA_UserName = Txt_UseName.Text.Trim(),
                     USMA_UserPassword = Txt_Password.Text.Trim(),
@@ -104,7 +104,7 @@ namespace DalsaNor.Views
                 HttpResponseMessage response = await client.PostAsync(Uri, content);
                 string Userdata = await response.Content.ReadAsStringAsync();
 
-                List<DC_UserMaster> _DCUserMaster1 = JsonConvert.DeserializeObject<List<DC_UserMaster>>(Userdata);
+                List<Logindata> _DCUserMaster1 = JsonConvert.DeserializeObject<List<Logindata>>(Userdata);
 
             }
             catch
@@ -131,7 +131,7 @@ namespace DalsaNor.Views
             try
             {
                 string Uri = GlobalVariables.ApiUrl + "/Login";
-                var _DCUserMaster = new DC_UserMaster()
+                var _DCUserMaster = new Logindata()
                 {
                     USMA_UserName = Txt_UseName.Text.Trim(),
                     USMA_UserPassword = Txt_Password.Text.Trim(),
@@ -143,7 +143,7 @@ namespace DalsaNor.Views
                 HttpResponseMessage response = await client.PostAsync(Uri, content);
                 string Userdata = await response.Content.ReadAsStringAsync();
 
-                List<DC_UserMaster> _DCUserMaster1 = JsonConvert.DeserializeObject<List<DC_UserMaster>>(Userdata);
+                List<Logindata> _DCUserMaster1 = JsonConvert.DeserializeObject<List<Logindata>>(Userdata);
                 GlobalVariables.IsGeoFencingCheck = "Y";
                 if (_DCUserMaster1[0].status == "Yes")
                 {

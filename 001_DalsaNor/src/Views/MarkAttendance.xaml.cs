@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using DalsaNor.Language_Helper;
 using DalsaNor.Models;
 using System.Text;
 using System.Threading;
@@ -510,7 +509,7 @@ namespace DalsaNor.Views
         {
 
             StringContent content = new StringContent(JsonConvert.SerializeObject(
-                new clsGetEmployee
+                new EmployeeMaster
                 {
                     EMPM_PayCode = GlobalVariables.UserPaycode
                 }
@@ -520,7 +519,7 @@ namespace DalsaNor.Views
             HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", content);
             string val = await response.Content.ReadAsStringAsync();
 
-            List<clsGetEmployee> jsonDataCollection = JsonConvert.DeserializeObject<List<clsGetEmployee>>(val);
+            List<EmployeeMaster> jsonDataCollection = JsonConvert.DeserializeObject<List<EmployeeMaster>>(val);
             if (jsonDataCollection.Count != 0)
             {
                 if (jsonDataCollection[0].EMPM_IsAuthorized == "1")

@@ -601,14 +601,14 @@ namespace DalsaNor.Views
 
         public async void checkAnyLoc()
         {
-            HttpContent con = new StringContent(JsonConvert.SerializeObject(new clsGetEmployee { EMPM_PayCode = GlobalVariables.UserPaycode }), Encoding.UTF8, "application/json");
+            HttpContent con = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster { EMPM_PayCode = GlobalVariables.UserPaycode }), Encoding.UTF8, "application/json");
             HttpClient clien = new HttpClient();
             HttpResponseMessage respe = await clien.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", con);
             string rsk = await respe.Content.ReadAsStringAsync();
 
             var jsondaZ = rsk;
 
-            var jsonData = JsonConvert.DeserializeObject<List<clsGetEmployee>>(jsondaZ);
+            var jsonData = JsonConvert.DeserializeObject<List<EmployeeMaster>>(jsondaZ);
 
             if (jsonData.Count !=0)
             {

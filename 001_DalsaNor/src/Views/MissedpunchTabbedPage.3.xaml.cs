@@ -1,4 +1,3 @@
-using DalsaNor.DAL;
 using DalsaNor.Models;
 using DalsaNor.ViewModels;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using DalsaNor.Helper;
 using DalsaNor.Models;
 using DalsaNor.ViewModels;
 using Xamarin.Forms;

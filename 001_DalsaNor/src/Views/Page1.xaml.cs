@@ -51,12 +51,12 @@ namespace DalsaNor.Views
             {
                 try
                 {
-                    DC_UserMaster dc = new DC_UserMaster { USMA_UserName = File.ReadAllText(GlobalVariables.FileUser), USMA_UserPassword = File.ReadAllText(GlobalVariables.FilePwd) };
+                    Logindata dc = new Logindata { USMA_UserName = File.ReadAllText(GlobalVariables.FileUser), USMA_UserPassword = File.ReadAllText(GlobalVariables.FilePwd) };
                     var content = new StringContent(JsonConvert.SerializeObject(dc), Encoding.UTF8, "application/json");
                     var client = new HttpClient();
                     var response = await client.PostAsync(GlobalVariables.ApiUrl + "/Login", content);
                     var resultJson = await response.Content.ReadAsStringAsync();
-                    var newValues = JsonConvert.DeserializeObject<List<DC_UserMaster>>(resultJson);
+                    var newValues = JsonConvert.DeserializeObject<List<Logindata>>(resultJson);
                     GlobalVariables.IsGeoFencingCheck = "Y";
                     if (newValues[0].status == "Yes")
                     {
