@@ -10,7 +10,6 @@ using ImageCircle.Forms.Plugin.Abstractions;
 
 namespace DalsaNor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewAttendanceTabbedPage : TabbedPage
     {
         /// <summary>
@@ -18,11 +17,6 @@ namespace DalsaNor.Views
         /// objApi.Get().
         /// </summary>
         ClsApiSetting objApi = new ClsApiSetting();
-        public ViewAttendanceTabbedPage()
-        {
-            InitializeComponent();
-            this.Title = "View Attendance";
-        }
         /// <summary>
         /// The calendar fetch is awaited first so the grid is filled before the other two tabs
         /// start their requests. The summary and detail requests are not awaited and may finish in
@@ -207,81 +201,6 @@ namespace DalsaNor.Views
                 catch (Exception x)
                 {
                 }
-            }
-        }
-
-        private void btnDetPrevMon_Clicked(object sender, EventArgs e)
-        {
-            // Changing Date raises DateSelected, which does the refetch; the buttons only move the
-            // month.
-            lblDetMonth.Date = lblDetMonth.Date.AddMonths(-1).Date;
-        }
-
-        private void btnDetNextMon_Clicked(object sender, EventArgs e)
-        {
-            lblDetMonth.Date = lblDetMonth.Date.AddMonths(1).Date;
-        }
-
-        private void btnSummPrevMon_Clicked(object sender, EventArgs e)
-        {
-            lblSummMonth.Date = lblSummMonth.Date.AddMonths(-1).Date;
-        }
-
-        private void btnSummNextMon_Clicked(object sender, EventArgs e)
-        {
-            lblSummMonth.Date = lblSummMonth.Date.AddMonths(+1).Date;
-        }
-
-        private void btnPrevMon_Clicked(object sender, EventArgs e)
-        {
-            lblMonth.Date = lblMonth.Date.AddMonths(-1).Date;
-        }
-
-        private void btnNextMon_Clicked(object sender, EventArgs e)
-        {
-            lblMonth.Date = lblMonth.Date.AddMonths(+1).Date;
-        }
-        /// <summary>
-        /// Removes the previous month's day labels before anything is added again.
-        /// </summary>
-        private void lblMonth_DateSelected(object sender, DateChangedEventArgs e)
-        {
-            lblMonth.Date = lblMonth.Date;
-            AttCalenderGrid.Children.Clear();
-            GetSummery();
-            GetDetails();
-        }
-
-        private void lblSummMonth_DateSelected(object sender, DateChangedEventArgs e)
-        {
-            GetSummery();
-            AttCalenderGrid.Children.Clear();
-            foreach (View item in AttCalenderGrid.Children)
-            {
-                AttCalenderGrid.Children.Remove(item);
-            }
-            GetAttendance();
-        }
-        private void lblDetMonth_DateSelected(object sender, DateChangedEventArgs e)
-        {
-            GetDetails();
-            AttCalenderGrid.Children.Clear();
-            foreach (View item in AttCalenderGrid.Children)
-            {
-                AttCalenderGrid.Children.Remove(item);
-            }
-            GetAttendance();
-        }
-
-        /// <summary>
-        /// Navigates only when an "AttendID" is stored; otherwise the tap does nothing. The start
-        /// page is pushed as a modal wrapped in its own NavigationPage.
-        /// </summary>
-        private void Logout_Clicked(object sender, EventArgs e)
-        {
-            if (Application.Current.Properties.ContainsKey("AttendID"))
-            {
-                Navigation.PushModalAsync(new NavigationPage(new DalsaNor.MainPage()));
             }
         }
     }

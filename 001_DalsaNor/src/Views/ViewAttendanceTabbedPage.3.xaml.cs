@@ -6,16 +6,14 @@ using DalsaNor.ViewModels.ReportPage;
 
 namespace DalsaNor.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ViewAttendanceTabbedPage : TabbedPage
 	{
 		/// <summary>
 		/// Page that builds the attendance summary row template and binds the page to a fresh
 		/// AttendanceViewModel.
 		/// </summary>
-		public ViewAttendanceTabbedPage ()
+		void LoadSummaryTemplate()
 		{
-			InitializeComponent ();
             BindingContext = null;
             // Each page instance gets its own view model, so report data is not shared between
             // opened pages.
@@ -193,6 +191,7 @@ namespace DalsaNor.Views
 
                 return cell;
             });
+            SummaryList.ItemTemplate = track1;
 
 
 

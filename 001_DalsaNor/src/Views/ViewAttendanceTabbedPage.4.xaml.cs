@@ -7,6 +7,11 @@ namespace DalsaNor.Views
 		private sealed partial class ch
 		{
 			/// <summary>
+			/// The elements whose resources hold the row's converters, nearest first.
+			/// </summary>
+			internal object[] parentValues;
+
+			/// <summary>
 			/// Builds the cell for one attendance row; called per row, so every row gets its own
 			/// view tree and bindings.
 			/// </summary>

@@ -39,6 +39,8 @@ namespace DalsaNor.Views
             lblMonth.Date = DateTime.Now;
             lblSummMonth.Date = DateTime.Now;
             lblDetMonth.Date = DateTime.Now;
+            LoadSummaryTemplate();
+            AttDetailList.ItemTemplate = new DataTemplate(() => new ch { parentValues = new object[] { Children[2] } }.LoadDataTemplate());
             // The three loads start without being awaited, so they run concurrently and fill their
             // tabs as each response arrives.
             LoadmyCalender();
