@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalsaNor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MissedpunchTabbedPage : TabbedPage
     {
         /// <summary>

@@ -1,8 +1,12 @@
+#pragma warning disable CA1416 // Validate platform compatibility
 using System;
 using DalsaNor.Models;
+using DalsaNor.ViewModels;
 using DalsaNor.Views;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
+using Plugin.DeviceInfo;
+using Plugin.Media;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -19,6 +23,7 @@ namespace DalsaNor.Views
         public MissedpunchTabbedPage()
         {
             InitializeComponent();
+            PunchRequestList.ItemTemplate = new DataTemplate(CreateMissedPunchCell);
             // Both tabs default to the pending filter before the first loads, so each initial
             // request asks for status N.
             radPending.IsChecked = true;
@@ -86,7 +91,7 @@ namespace DalsaNor.Views
             try
             {
                 // A reason made only of spaces counts as empty and stops the post.
-                if (Reason.Text.Trim() == "")
+                if (string.IsNullOrWhiteSpace(Reason.Text))
                 {
                     DisplayAlert("Info", "Enter valid reason to punch post !", "OK");
                     return;
