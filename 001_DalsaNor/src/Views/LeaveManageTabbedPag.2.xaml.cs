@@ -9,12 +9,18 @@ namespace DalsaNor.Views
     public partial class LeaveManageTabbedPag : TabbedPage
     {
         /// <summary>
-        /// Each leave type becomes its own tab through the XAML ItemTemplate.
+        /// The XAML's ItemTemplate is the balance row; the four tabs are built in code.
         /// </summary>
         public LeaveManageTabbedPag()
         {
-            // Must run first; it builds the tabs and bindings declared in the XAML.
+            // Must run first; it builds the templates declared in the XAML.
             InitializeComponent();
+            InitializeTabs();
+            radPending.IsChecked = true;
+            radReqPending.IsChecked = true;
+            GetLeaveBalance();
+            GetMyLeavestatus();
+            GetReportingLeaveInfo();
         }
     }
 }

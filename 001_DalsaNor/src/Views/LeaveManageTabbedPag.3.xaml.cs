@@ -16,16 +16,8 @@ using Newtonsoft.Json;
 
 namespace DalsaNor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LeaveManageTabbedPag : TabbedPage
     {
-
-
-        public LeaveManageTabbedPag()
-        {
-            InitializeComponent();
-        }
-
         protected override void OnAppearing()
         {
             base.OnAppearing();
@@ -81,7 +73,8 @@ namespace DalsaNor.Views
 
             await DisplayAlert("ระบบแจ้งเตือน", autoString.AlertText, "ปิด");
 
-            var r = Navigation.NavigationStack.Last();
+            // Under the Shell the stack's root slot is null, so this page stands in for it there.
+            var r = Navigation.NavigationStack.Last() ?? this;
             // Page does not override ToString here, so it returns the full type name. The check
             // matches only when this page type is on top of the stack, and then a fresh instance
             // is pushed so the list loads again.

@@ -6,8 +6,11 @@ namespace DalsaNor.Views
 {
     public partial class LeaveManageTabbedPag : TabbedPage
     {
-        private sealed partial class ak
+        private sealed partial class PunchRequestTemplate
         {
+            internal LeaveManageTabbedPag root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds the list row for one punch request; each call returns a fresh ViewCell, so
             /// every row owns its own labels and buttons.

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using DalsaNor.Models;
 using Newtonsoft.Json;
 using System.Net.Http;
@@ -8,10 +11,18 @@ namespace DalsaNor.Views
 {
     public partial class LeaveManageTabbedPag : TabbedPage
     {
+        private ToolbarItem Logout;
+        private DatePicker FromDatePicker, ToDatePicker, startDatePicker, endDatePicker, startReqDatePicker, endReqDatePicker;
+        private Editor Reason;
+        private Button btnLeavepost, btnSearch, btnReqSearch;
+        private ListView MyLeaveBalList, LvStatusList, PunchRequestList;
+        private RadioButton radPending, radApproved, radNotApproved, radAll, radReqPending, radReqApproved, radReqNotApproved, radReqAll;
+        private ContentPage LeaveRequest;
+
         /// <summary>
         /// Builds all four tabs in code; templates need their parent chain assigned before use.
         /// </summary>
-        private void InitializeComponent()
+        private void InitializeTabs()
         {
             Title = "Leave Management";
 
@@ -399,6 +410,231 @@ namespace DalsaNor.Views
             requestOuterFrame.Content = requestStack;
             LeaveRequest.Content = requestOuterFrame;
             Children.Add(LeaveRequest);
+        }
+
+        private async void Logout_Clicked(object sender, EventArgs e)
+        {
+            var result = await DisplayAlert("Warning", "Are you sure you want to logout this application", "Yes", "No");
+            if (result == true)
+            {
+                File.Delete(GlobalVariables.FileUser);
+                File.Delete(GlobalVariables.FilePwd);
+                Application.Current.MainPage = new AppShell();
+                await Shell.Current.GoToAsync("//LoginPage");
+            }
+        }
+
+        void OnDateSelected(object sender, DateChangedEventArgs args)
+        {
+        }
+
+        public async void btnLeavepost_clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(Reason.Text))
+                {
+                    await DisplayAlert("Info", "Enter valid reason to leave post !", "OK");
+                    return;
+                }
+                LeaveManage _LeaveInfo = new LeaveManage()
+                {
+                    RAPD_BioID = GlobalVariables.UserPaycode,
+                    FromDate = FromDatePicker.Date.ToString("yyyy-MM-dd"),
+                    ToDate = ToDatePicker.Date.ToString("yyyy-MM-dd"),
+                    Reason = Reason.Text
+                };
+                string oLeave = JsonConvert.SerializeObject(_LeaveInfo);
+                string strLeave = string.Format("\"{0}\"", @"leave");
+                oLeave = "{" + strLeave + ":" + oLeave + "}";
+                var contentLeave = new StringContent(oLeave, System.Text.Encoding.UTF8, "application/json");
+                HttpClient client1 = new HttpClient();
+                GlobalVariables.strRES = await (await client1.PostAsync(GlobalVariables.ApiUrl + "/SaveLeaveApplication", contentLeave)).Content.ReadAsStringAsync();
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
+                if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+                {
+                    await DisplayAlert("RalriTorAttApp", "Leave Not Post ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                }
+                else
+                {
+                    await DisplayAlert("RalriTorAttApp", "Leave Post Successfully!", "OK");
+                }
+                GlobalVariables.strRES = string.Empty;
+                GetMyLeavestatus();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
+            }
+        }
+
+        public void btnSearch_Clicked(object sender, EventArgs e)
+        {
+            GetMyLeavestatus();
+        }
+
+        public void btnReqSearch_Clicked(object sender, EventArgs e)
+        {
+            GetReportingLeaveInfo();
+        }
+
+        public async void GetLeaveBalance()
+        {
+            var content = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster() { EMPM_PayCode = GlobalVariables.UserPaycode }), System.Text.Encoding.UTF8, "application/json");
+            HttpClient client = new HttpClient();
+            List<LeaveManage> BalanceList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetLeaveBalance", content)).Content.ReadAsStringAsync());
+            if (BalanceList.Count != 0)
+            {
+                MyLeaveBalList.ItemsSource = BalanceList;
+                MyLeaveBalList.IsVisible = true;
+            }
+            else
+            {
+                MyLeaveBalList.IsVisible = false;
+            }
+        }
+
+        public async void GetMyLeavestatus()
+        {
+            // The radio state is mapped to a status code: N pending, Y approved, E not approved,
+            // ALL everything. If no radio is checked, it falls back to N.
+            string validateStatus = "N";
+            if (radPending.IsChecked == true)
+            { validateStatus = "N"; }
+            else if (radApproved.IsChecked == true)
+            { validateStatus = "Y"; }
+            else if (radNotApproved.IsChecked == true)
+            { validateStatus = "E"; }
+            else if (radAll.IsChecked == true)
+            { validateStatus = "ALL"; }
+            var content = new StringContent(JsonConvert.SerializeObject(new PunchStatus() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+            HttpClient client = new HttpClient();
+            List<LeaveManage> LeaveList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetMyLeaveStatus", content)).Content.ReadAsStringAsync());
+            if (LeaveList.Count != 0)
+            {
+                LvStatusList.ItemsSource = LeaveList;
+                LvStatusList.IsVisible = true;
+            }
+            else
+            {
+                LvStatusList.IsVisible = false;
+            }
+        }
+
+        public async void GetReportingLeaveInfo()
+        {
+            string validateStatus = "N";
+            if (radReqPending.IsChecked == true)
+            { validateStatus = "N"; }
+            else if (radReqApproved.IsChecked == true)
+            { validateStatus = "Y"; }
+            else if (radReqNotApproved.IsChecked == true)
+            { validateStatus = "E"; }
+            else if (radReqAll.IsChecked == true)
+            { validateStatus = "ALL"; }
+            var content = new StringContent(JsonConvert.SerializeObject(new ReprotingPunch() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startReqDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endReqDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+            HttpClient client = new HttpClient();
+            List<ReprotingPunch> LeaveList = JsonConvert.DeserializeObject<List<ReprotingPunch>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetRequestLeaveStatus", content)).Content.ReadAsStringAsync());
+            if (LeaveList.Count != 0)
+            {
+                PunchRequestList.ItemsSource = LeaveList;
+                PunchRequestList.IsVisible = true;
+            }
+            else
+            {
+                PunchRequestList.IsVisible = false;
+            }
+        }
+
+        public void Approve(object Sender, EventArgs args)
+        {
+            SaveLeaveStatus(Sender, "Y", "Approve", "Approved");
+        }
+
+        public void notApprove(object Sender, EventArgs args)
+        {
+            SaveLeaveStatus(Sender, "E", "NotApprove", "Not Approved");
+        }
+
+        /// <summary>
+        /// Approve and not approve post the same body to /SaveLeaveStatus and differ only in
+        /// Field5: "Y" approves and "E" rejects.
+        /// </summary>
+        private async void SaveLeaveStatus(object Sender, string field5, string verb, string done)
+        {
+            var result = await DisplayAlert("Warning", "Are you sure to " + verb + " this Leave", "Yes", "No");
+            if (result == true)
+            {
+                try
+                {
+                    var id = ((Button)Sender).CommandParameter.ToString();
+                    string oLeave = JsonConvert.SerializeObject(new PunchDataInfo() { RAPD_ID = id, RAPD_BioID = GlobalVariables.UserPaycode, RAPD_PunchDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), RAPD_Field5 = field5 });
+                    string strLeave = string.Format("\"{0}\"", @"punchinfo");
+                    oLeave = "{" + strLeave + ":" + oLeave + "}";
+                    var contentLeave = new StringContent(oLeave, System.Text.Encoding.UTF8, "application/json");
+                    HttpClient client1 = new HttpClient();
+                    GlobalVariables.strRES = await (await client1.PostAsync(GlobalVariables.ApiUrl + "/SaveLeaveStatus", contentLeave)).Content.ReadAsStringAsync();
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
+                    if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+                    {
+                        await DisplayAlert("RalriTorAttApp", "Leave " + done + " ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                    }
+                    else
+                    {
+                        await DisplayAlert("RalriTorAttApp", "Leave " + done + " Successfully!", "OK");
+                        GetReportingLeaveInfo();
+                    }
+                    GlobalVariables.strRES = string.Empty;
+                }
+                catch
+                {
+
+                }
+            }
+        }
+
+        private static class cwShow
+        {
+            public static int selectedLV;
+        }
+
+        private static class cwUpDate
+        {
+            public static int selectedLV;
+            public static DatePicker LV_FromDate = new DatePicker(), LV_ToDate = new DatePicker();
+            public static string LV_FromTime, LV_ToTime, LV_Duration, LV_ReasonIndex;
+        }
+
+        /// <summary>
+        /// The balance row is the ItemTemplate declared in LeaveManageTabbedPag.xaml.
+        /// </summary>
+        private sealed class LeaveBalanceTemplate
+        {
+            internal LeaveManageTabbedPag root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return root.ItemTemplate.CreateContent();
+            }
+        }
+
+        /// <summary>
+        /// The row of the user's own leaves, with Cancel.
+        /// </summary>
+        private sealed class LeaveStatusTemplate
+        {
+            internal LeaveManageTabbedPag root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateLeaveRequestCell();
+            }
         }
     }
 }
