@@ -3,7 +3,6 @@
 // a number, and commands are typed: Start() starts the app, Do(command) acts, waits until the app is idle and
 // returns the screen.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -20,9 +19,10 @@ namespace StandIn
         static Phone s_current;
 
         readonly List<AlertArguments> _alerts = new List<AlertArguments>();
-        readonly List<Action<string>> _targets = new List<Action<string>>();
+        readonly List<(string verbs, Action<string> act)> _targets = new List<(string, Action<string>)>();
         UiLoop _loop;
         string _crash;
+        string _error;
 
         // How long one command may keep the app busy (a server call that hangs) before the screen is shown.
         public TimeSpan Wait { get; set; } = TimeSpan.FromSeconds(30);
@@ -66,8 +66,7 @@ namespace StandIn
                 return Screen;
             }
             var rest = command.Trim().Substring(words[0].Length).Trim();
-            string error = null;
-            var result = Do(() =>
+            return Do(() =>
             {
                 try
                 {
@@ -75,10 +74,9 @@ namespace StandIn
                 }
                 catch (Exception e) when (e is FormatException || e is ArgumentException || e is IOException || e is InvalidOperationException)
                 {
-                    error = e.Message;
+                    _error = e.Message;
                 }
             });
-            return error == null ? result : Screen = result + "?? " + error + "\n";
         }
 
         void Run(string verb, string a, string b, string rest)
@@ -93,33 +91,39 @@ namespace StandIn
                     break;
                 case "tap":
                 case "check":
-                    Target(a)(null);
-                    break;
                 case "type":
                 case "date":
                 case "time":
-                    Target(a)(b);
+                    var target = _targets[Index(a, _targets.Count)];
+                    if (!target.verbs.Split(' ').Contains(verb))
+                    {
+                        throw new ArgumentException(a + " takes " + target.verbs.Replace(" ", " or "));
+                    }
+                    target.act(b);
                     break;
                 case "tab":
                     var tabs = Tabs(Page) ?? throw new InvalidOperationException("this page has no tabs");
                     var shown = tabs.CurrentPage;
                     tabs.CurrentPage = tabs.Children[Index(a, tabs.Children.Count)];
-                    shown.SendDisappearing();
-                    tabs.CurrentPage.SendAppearing();
+                    if (shown != tabs.CurrentPage)
+                    {
+                        shown.SendDisappearing();
+                        tabs.CurrentPage.SendAppearing();
+                    }
                     break;
                 case "go":
-                    var item = Flyout(rest);
+                    var item = Flyout(Menu() ? rest : throw new InvalidOperationException("this page has no menu"));
                     if (item != null)
                     {
                         ((IShellController)Shell.Current).OnFlyoutItemSelected(item);
                     }
                     else
                     {
-                        _ = Shell.Current.GoToAsync(rest);
+                        GoTo(rest);
                     }
                     break;
                 case "menu":
-                    ((IShellController)Shell.Current).OnFlyoutItemSelected(Flyout(rest) ?? throw new ArgumentException("no menu item " + rest));
+                    ((IShellController)Shell.Current).OnFlyoutItemSelected((Menu() ? Flyout(rest) : null) ?? throw new ArgumentException("no menu item " + rest));
                     break;
                 case "tool":
                     var tools = Tools(Page);
@@ -143,6 +147,19 @@ namespace StandIn
             }
         }
 
+        // A route no flyout item shows (a registered page), as a link from outside the app would open it.
+        async void GoTo(string route)
+        {
+            try
+            {
+                await Shell.Current.GoToAsync(route);
+            }
+            catch (Exception e)
+            {
+                _error = e.Message;
+            }
+        }
+
         static int Index(string number, int count)
         {
             if (!int.TryParse(number, out var n) || n < 1 || n > count)
@@ -151,8 +168,6 @@ namespace StandIn
             }
             return n - 1;
         }
-
-        Action<string> Target(string number) => _targets[Index(number, _targets.Count)];
 
         // What the renderers do after every change: the Shell shows its current content, whose page is made only
         // when shown; the platform is attached to every page shown.
@@ -224,6 +239,14 @@ namespace StandIn
             }
         }
 
+        // The Shell's flyout menu, unless the Shell or what it shows turns it off.
+        bool Menu()
+        {
+            var section = Shell.Current?.CurrentItem?.CurrentItem;
+            return Shell.Current != null && new BindableObject[] { Page, section?.CurrentItem, section, Shell.Current.CurrentItem, Shell.Current }
+                .All(o => o == null || Shell.GetFlyoutBehavior(o) != FlyoutBehavior.Disabled);
+        }
+
         static MultiPage<Page> Tabs(Page page) => page?.Parent as MultiPage<Page>;
 
         static List<ToolbarItem> Tools(Page page) =>
@@ -260,8 +283,7 @@ namespace StandIn
             }
             var tabs = Tabs(page);
             text.Append("== ").Append((shell?.CurrentState?.Location + "  " + (tabs?.Title ?? page.Title)).Trim()).Append('\n');
-            var section = shell?.CurrentItem?.CurrentItem;
-            if (shell != null && new BindableObject[] { page, section?.CurrentItem, section, shell.CurrentItem }.All(o => o == null || Shell.GetFlyoutBehavior(o) != FlyoutBehavior.Disabled))
+            if (Menu())
             {
                 text.Append("Menu: ").Append(string.Join(" | ", FlyoutItems().Where(e => !(e is BaseShellItem b) || b.FlyoutItemIsVisible).Select(FlyoutName))).Append('\n');
             }
@@ -289,6 +311,11 @@ namespace StandIn
                 text.Append("!! The app failed: ").Append(_crash).Append('\n');
                 _crash = null;
             }
+            if (_error != null)
+            {
+                text.Append("?? ").Append(_error).Append('\n');
+                _error = null;
+            }
             return text.ToString();
         }
 
@@ -306,7 +333,7 @@ namespace StandIn
                     var tap = label.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                     if (tap != null)
                     {
-                        yield return Number(_ => tap.SendTapped(label)) + text;
+                        yield return Number("tap", _ => tap.SendTapped(label)) + text;
                     }
                     else if (!string.IsNullOrWhiteSpace(text))
                     {
@@ -314,40 +341,40 @@ namespace StandIn
                     }
                     yield break;
                 case Entry entry:
-                    yield return Number(t => Set(entry, Entry.TextProperty, t)) + "Entry: "
+                    yield return Number("type", t => Set(entry, Entry.TextProperty, t)) + "Entry: "
                         + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? new string('•', entry.Text.Length) : entry.Text);
                     yield break;
                 case Editor editor:
-                    yield return Number(t => Set(editor, Editor.TextProperty, t)) + "Editor: "
+                    yield return Number("type", t => Set(editor, Editor.TextProperty, t)) + "Editor: "
                         + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text);
                     yield break;
                 case Button button:
-                    yield return Number(_ => ((IButtonController)button).SendClicked()) + "Button: " + button.Text + Colour(button.BackgroundColor);
+                    yield return Number("tap", _ => ((IButtonController)button).SendClicked()) + "Button: " + button.Text + Colour(button.BackgroundColor);
                     yield break;
                 case ImageButton imageButton:
-                    yield return Number(_ => ((IButtonController)imageButton).SendClicked()) + "Button: " + Source(imageButton.Source);
+                    yield return Number("tap", _ => ((IButtonController)imageButton).SendClicked()) + "Button: " + Source(imageButton.Source);
                     yield break;
                 case Picker picker:
-                    yield return Number(t => Set(picker, Picker.SelectedIndexProperty, Find(picker.Items, t))) + "Picker " + picker.Title + ": "
+                    yield return Number("type", t => Set(picker, Picker.SelectedIndexProperty, Find(picker.Items, t))) + "Picker " + picker.Title + ": "
                         + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-")
                         + "  (" + string.Join(" | ", picker.Items) + ")";
                     yield break;
                 case DatePicker date:
-                    yield return Number(t => Set(date, DatePicker.DateProperty, DateTime.ParseExact(t, "yyyy-MM-dd", CultureInfo.InvariantCulture)))
+                    yield return Number("date", t => Set(date, DatePicker.DateProperty, DateTime.ParseExact(t, "yyyy-MM-dd", CultureInfo.InvariantCulture)))
                         + "Date: " + date.Date.ToString(string.IsNullOrEmpty(date.Format) ? "d" : date.Format);
                     yield break;
                 case TimePicker time:
-                    yield return Number(t => Set(time, TimePicker.TimeProperty, TimeSpan.ParseExact(t, @"hh\:mm", CultureInfo.InvariantCulture)))
+                    yield return Number("time", t => Set(time, TimePicker.TimeProperty, TimeSpan.ParseExact(t, @"hh\:mm", CultureInfo.InvariantCulture)))
                         + "Time: " + DateTime.Today.Add(time.Time).ToString(string.IsNullOrEmpty(time.Format) ? "t" : time.Format);
                     yield break;
                 case CheckBox box:
-                    yield return Number(_ => Set(box, CheckBox.IsCheckedProperty, !box.IsChecked)) + (box.IsChecked ? "[x]" : "[ ]");
+                    yield return Number("check tap", _ => Set(box, CheckBox.IsCheckedProperty, !box.IsChecked)) + (box.IsChecked ? "[x]" : "[ ]");
                     yield break;
                 case RadioButton radio:
-                    yield return Number(_ => Set(radio, RadioButton.IsCheckedProperty, true)) + (radio.IsChecked ? "(o) " : "( ) ") + radio.ContentAsString();
+                    yield return Number("check tap", _ => Set(radio, RadioButton.IsCheckedProperty, true)) + (radio.IsChecked ? "(o) " : "( ) ") + radio.ContentAsString();
                     yield break;
                 case Switch toggle:
-                    yield return Number(_ => Set(toggle, Switch.IsToggledProperty, !toggle.IsToggled)) + (toggle.IsToggled ? "[on]" : "[off]");
+                    yield return Number("check tap", _ => Set(toggle, Switch.IsToggledProperty, !toggle.IsToggled)) + (toggle.IsToggled ? "[on]" : "[off]");
                     yield break;
                 case Image image:
                     if (image.Source != null)
@@ -371,7 +398,7 @@ namespace StandIn
                     {
                         var cell = cells[i];
                         var row = i;
-                        yield return Number(_ => list.NotifyRowTapped(row, cell)) + string.Join(" | ", Lines(cell));
+                        yield return Number("tap", _ => list.NotifyRowTapped(row, cell)) + string.Join(" | ", Lines(cell));
                     }
                     yield break;
                 case CollectionView collection:
@@ -393,7 +420,7 @@ namespace StandIn
                         }
                         view.BindingContext = item;
                         var lines = string.Join(" | ", Lines(view));
-                        yield return collection.SelectionMode == SelectionMode.None ? "- " + lines : Number(_ => collection.SelectedItem = item) + lines;
+                        yield return collection.SelectionMode == SelectionMode.None ? "- " + lines : Number("tap", _ => collection.SelectedItem = item) + lines;
                     }
                     yield break;
                 case ViewCell viewCell:
@@ -409,7 +436,7 @@ namespace StandIn
             if (element is View tappable && !(element is Layout && element.Parent is ViewCell)
                 && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tapped)
             {
-                yield return Number(_ => tapped.SendTapped(tappable)) + "(tap here)";
+                yield return Number("tap", _ => tapped.SendTapped(tappable)) + "(tap here)";
             }
             var children = element is ContentPage page ? new Element[] { page.Content }
                 : element is ScrollView scroll ? new Element[] { scroll.Content }
@@ -425,9 +452,9 @@ namespace StandIn
             }
         }
 
-        string Number(Action<string> act)
+        string Number(string verbs, Action<string> act)
         {
-            _targets.Add(act);
+            _targets.Add((verbs, act));
             return "[" + _targets.Count + "] ";
         }
 
