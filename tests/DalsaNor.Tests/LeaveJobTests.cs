@@ -56,7 +56,8 @@ namespace DalsaNor.Tests
             SignIn("1002");
             Phone.Do("go View Attendance");
             Assert.Contains("Button: 9  [LightGreen]", Phone.Do("date 2 2026-12-01"));
-            Assert.Contains("Date : 09-Dec-2026 | IN: 09:00 | OUT : | Status : MIS", Phone.Do("tab 3"));
+            Phone.Do("tab 3");
+            Assert.Contains("Date : 09-Dec-2026 | IN: 09:00 | OUT : | Status : MIS", Phone.Do("date 2 2026-12-01"));
         }
 
         [Fact]
@@ -94,7 +95,8 @@ namespace DalsaNor.Tests
             SignIn("1002");
             Phone.Do("go View Attendance");
             Assert.Contains("Button: 11\n", Phone.Do("date 2 2026-12-01"));
-            Assert.Contains("Date : 11-Dec-2026 | IN: | OUT : | Status : CL", Phone.Do("tab 3"));
+            Phone.Do("tab 3");
+            Assert.Contains("Date : 11-Dec-2026 | IN: | OUT : | Status : CL", Phone.Do("date 2 2026-12-01"));
         }
 
         // The seeded applications, one of each status (null: none), as each tab's row shows them. The tab opens
