@@ -80,7 +80,7 @@ namespace DalsaNor.Tests
         public void CalendarScreensShowThisMonthAndItsSummary(string page)
         {
             StartSaved("1002", "pass1002");
-            var screen = Phone.Do(() => _ = page == "DashboardN" ? Shell.Current.Navigation.PushAsync(new DashboardN()) : Shell.Current.GoToAsync(page));
+            var screen = Phone.Do("go " + page);
             Assert.Contains("\n" + string.Format("{0:MMMMMMM  yyyy}", DateTime.Now) + "\n", screen);
             var days = Enumerable.Range(1, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month));
             var buttons = screen.Split('\n').Where(l => l.Contains("] Button: ")).Select(l => l.Split("Button: ")[1].Split("  [")[0]);
@@ -94,12 +94,12 @@ namespace DalsaNor.Tests
         {
             DeviceState.SetFix(12.9716, 77.5946);
             StartSaved("1002", "pass1002");
-            var screen = Phone.Do(() => Shell.Current.Navigation.PushAsync(new MarkAttendance()));
+            var screen = Phone.Do("go MarkPunch");
             Assert.Contains("Latitude :\n12.9716\nLongitude :\n77.5946\nDate :\n" + DateTime.Now.ToString("dd-MMM-yyyy") + "\n", screen);
             var posted = DateTime.Parse(screen.Split("Date :\n")[1].Split('\n')[0] + " " + screen.Split("Time :\n")[1].Split('\n')[0]);
             Assert.Contains("!! ALERT RalriTorAttApp: Punches Post Successfully!", Phone.Do("tap 2"));
             Phone.Do("ok");
-            Assert.EndsWith("Punch Time\n[3] " + posted.ToString("yyyy-MM-dd HH:mm:ss") + "\n", Phone.Do(() => Shell.Current.Navigation.PushAsync(new MarkAttendance())));
+            Assert.EndsWith("Punch Time\n[3] " + posted.ToString("yyyy-MM-dd HH:mm:ss") + "\n", Phone.Do("go MarkPunch"));
         }
 
         [Fact]
@@ -107,7 +107,7 @@ namespace DalsaNor.Tests
         {
             StartSaved("1002", "pass1002");
             Assert.EndsWith("Name\nAddress\n[1] Head Office | Address\n[2] Koramangala Warehouse | Address\n",
-                Phone.Do(() => Shell.Current.Navigation.PushAsync(new AuthPunchLocList())));
+                Phone.Do("go AuthPunchLocList"));
         }
 
         [Fact]
@@ -147,7 +147,7 @@ namespace DalsaNor.Tests
         {
             DeviceState.SetFix(12.9716, 77.5946);
             StartSaved(user, password);
-            var screen = Phone.Do(() => Shell.Current.Navigation.PushAsync(new MarkAttendance()));
+            var screen = Phone.Do("go MarkPunch");
             Assert.Equal(offered, screen.Contains("Authorised to Punch"));
         }
 
@@ -155,7 +155,7 @@ namespace DalsaNor.Tests
         public void MarkAttendanceWithoutAFixPostsNothing()
         {
             StartSaved("1002", "pass1002");
-            var screen = Phone.Do(() => Shell.Current.Navigation.PushAsync(new MarkAttendance()));
+            var screen = Phone.Do("go MarkPunch");
             Assert.Contains("Latitude :\nLongitude :\nDate :\nTime :\n", screen);
             Assert.DoesNotContain("ALERT", Phone.Do("tap 2"));
             Assert.Empty(Reply<PunchDataInfo>("GetinsPunchInfo", new PunchDataInfo { RAPD_BioID = "1002" }));

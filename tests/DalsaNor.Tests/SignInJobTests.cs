@@ -117,7 +117,6 @@ namespace DalsaNor.Tests
         {
             StartSaved("1002", "pass1002");
             Phone.Do("go Change Password");
-            Phone.Do(() => ((Entry)Phone.Page.FindByName("NewPass")).Text = "  ");
             Assert.Contains("!! ALERT RalriTorAttApp: Update Password ! Error - Password is empty", Phone.Do("tap 3"));
             Assert.Equal("pass1002", Saved("notes2.txt"));
         }

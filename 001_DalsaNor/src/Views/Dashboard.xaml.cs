@@ -28,6 +28,9 @@ namespace DalsaNor.Views
             Routing.RegisterRoute(nameof(MarkAttendancePhoto), typeof(MarkAttendancePhoto));
             Routing.RegisterRoute(nameof(RegisterLocationPage), typeof(RegisterLocationPage));
             Routing.RegisterRoute(nameof(ForgetPassword), typeof(ForgetPassword));
+            Routing.RegisterRoute(nameof(DashboardN), typeof(DashboardN));
+            Routing.RegisterRoute(nameof(AuthPunchLocList), typeof(AuthPunchLocList));
+            Routing.RegisterRoute("MarkPunch", typeof(MarkAttendance));
             // Both loads are async void and start without being awaited, so the constructor
             // returns before any data arrives and the two lists fill in whichever order the
             // requests finish.
