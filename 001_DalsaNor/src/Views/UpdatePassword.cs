@@ -24,7 +24,7 @@ namespace DalsaNor.Views
 			Logindata ld = new Logindata
 			{
 				USMA_Paycode = GlobalVariables.UserPaycode,
-				USMA_UserPassword = NewPass.Text.Trim()
+				USMA_UserPassword = NewPass.Text?.Trim()
 			};
 			string s = JsonConvert.SerializeObject(ld);
 			s = '"' + "log" + '"' + ":" + s;
