@@ -22,7 +22,9 @@ namespace DalsaNor.Views
         private bool isRowEven;
         public MissedpunchTabbedPage()
         {
+            // Builds the tab and list from the XAML; it must run before any of them is touched.
             InitializeComponent();
+            this.Title = "Missed Punch history";
             PunchRequestList.ItemTemplate = new DataTemplate(CreateMissedPunchCell);
             // Both tabs default to the pending filter before the first loads, so each initial
             // request asks for status N.
