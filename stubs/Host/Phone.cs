@@ -142,8 +142,12 @@ namespace StandIn
                 case "photo":
                     DeviceState.Photo = File.ReadAllBytes(rest);
                     break;
+                case "back":
+                    // The phone's back button: the app's main page handles it (the Shell pops the page on top).
+                    Application.Current.MainPage.SendBackButtonPressed();
+                    break;
                 default:
-                    throw new ArgumentException("commands: show, tap N, type N TEXT, date N yyyy-MM-dd, time N HH:mm, check N, tab N, go ROUTE, menu TEXT, tool N, yes, no, ok, gps LAT LON, photo FILE, quit");
+                    throw new ArgumentException("commands: show, tap N, type N TEXT, date N yyyy-MM-dd, time N HH:mm, check N, tab N, go ROUTE, menu TEXT, tool N, back, yes, no, ok, gps LAT LON, photo FILE, quit");
             }
         }
 
