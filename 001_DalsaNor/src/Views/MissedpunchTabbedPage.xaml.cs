@@ -168,34 +168,41 @@ namespace DalsaNor.Views
 
         public async void GetMyPunchstatus()
         {
-            // The radio state is mapped to a status code: N pending, Y approved, E not approved,
-            // ALL everything. If no radio is checked, it falls back to N.
-            string validateStatus = "N";
-            if (radPending.IsChecked == true)
-            { validateStatus = "N"; }
-            else if (radApproved.IsChecked == true)
-            { validateStatus = "Y"; }
-            else if (radNotApproved.IsChecked == true)
-            { validateStatus = "E"; }
-            else if (radAll.IsChecked == true)
-            { validateStatus = "ALL"; }
-            else
-            { validateStatus = "N"; }
-            // Dates are sent as yyyy-MM-dd strings, and the range comes straight from the pickers
-            // with no check that the start is on or before the end.
-            var content = new StringContent(JsonConvert.SerializeObject(new PunchStatus() { RAPD_BioID = GlobalVariables.UserPaycode , fromdate = startDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endDatePicker.Date.ToString("yyyy-MM-dd") , Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
-            HttpClient client = new HttpClient();
-            List<PunchStatus> PunchList = JsonConvert.DeserializeObject<List<PunchStatus>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetMyPunchStatus", content)).Content.ReadAsStringAsync());
-            // An empty list hides the view but leaves the old ItemsSource in place, so the earlier
-            // rows come back the next time a non-empty result sets it.
-            if (PunchList.Count != 0)
+            try
             {
-                MyStatusPunchList.ItemsSource = PunchList;
-                MyStatusPunchList.IsVisible = true;
+                // The radio state is mapped to a status code: N pending, Y approved, E not approved,
+                // ALL everything. If no radio is checked, it falls back to N.
+                string validateStatus = "N";
+                if (radPending.IsChecked == true)
+                { validateStatus = "N"; }
+                else if (radApproved.IsChecked == true)
+                { validateStatus = "Y"; }
+                else if (radNotApproved.IsChecked == true)
+                { validateStatus = "E"; }
+                else if (radAll.IsChecked == true)
+                { validateStatus = "ALL"; }
+                else
+                { validateStatus = "N"; }
+                // Dates are sent as yyyy-MM-dd strings, and the range comes straight from the pickers
+                // with no check that the start is on or before the end.
+                var content = new StringContent(JsonConvert.SerializeObject(new PunchStatus() { RAPD_BioID = GlobalVariables.UserPaycode , fromdate = startDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endDatePicker.Date.ToString("yyyy-MM-dd") , Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+                HttpClient client = new HttpClient();
+                List<PunchStatus> PunchList = JsonConvert.DeserializeObject<List<PunchStatus>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetMyPunchStatus", content)).Content.ReadAsStringAsync());
+                // An empty list (or a null reply) hides the view but leaves the old ItemsSource in
+                // place, so the earlier rows come back the next time a non-empty result sets it.
+                if (PunchList?.Count > 0)
+                {
+                    MyStatusPunchList.ItemsSource = PunchList;
+                    MyStatusPunchList.IsVisible = true;
+                }
+                else
+                {
+                    MyStatusPunchList.IsVisible = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                MyStatusPunchList.IsVisible = false;
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
             }
 
         }
@@ -207,30 +214,37 @@ namespace DalsaNor.Views
             var result = await DisplayAlert("Warning", "Are you sure to Cancle this Punch", "Yes", "No");
             if (result == true)
             {
-                var id = (((Button)Sender).CommandParameter).ToString();
-                string oPunch = JsonConvert.SerializeObject(new PunchDataInfo() { RAPD_ID = id, RAPD_BioID = GlobalVariables.UserPaycode, RAPD_PunchDateTime= DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), RAPD_Field5="0" });
-                string strPunch = string.Format("\"{0}\"", @"log");
-                // Cancel wraps its payload under "log" instead of "punchinfo", and sends only the
-                // request id, the user's paycode, the current time and Field5 "0".
-                oPunch = "{" + strPunch + ":" + oPunch + "}";
-                var contentPunch = new StringContent(oPunch,System.Text.Encoding.UTF8,"application/json");
-                HttpClient client1 = new HttpClient();
-                GlobalVariables.strRES = await (await client1.PostAsync(GlobalVariables.ApiUrl + "/PunchCancel", contentPunch)).Content.ReadAsStringAsync();
-                GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
-                GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
-                GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
-                // This uses the same positional parse as a punch post: index 3 must be "Yes", and
-                // index 2 cut at its first comma is shown as the error.
-                if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+                try
                 {
-                    await DisplayAlert("RalriTorAttApp", "Punch Cancel ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                    var id = (((Button)Sender).CommandParameter).ToString();
+                    string oPunch = JsonConvert.SerializeObject(new PunchDataInfo() { RAPD_ID = id, RAPD_BioID = GlobalVariables.UserPaycode, RAPD_PunchDateTime= DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), RAPD_Field5="0" });
+                    string strPunch = string.Format("\"{0}\"", @"log");
+                    // Cancel wraps its payload under "log" instead of "punchinfo", and sends only the
+                    // request id, the user's paycode, the current time and Field5 "0".
+                    oPunch = "{" + strPunch + ":" + oPunch + "}";
+                    var contentPunch = new StringContent(oPunch,System.Text.Encoding.UTF8,"application/json");
+                    HttpClient client1 = new HttpClient();
+                    GlobalVariables.strRES = await (await client1.PostAsync(GlobalVariables.ApiUrl + "/PunchCancel", contentPunch)).Content.ReadAsStringAsync();
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
+                    GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
+                    // This uses the same positional parse as a punch post: index 3 must be "Yes", and
+                    // index 2 cut at its first comma is shown as the error.
+                    if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+                    {
+                        await DisplayAlert("RalriTorAttApp", "Punch Cancel ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                    }
+                    else
+                    {
+                        await DisplayAlert("RalriTorAttApp", "Punch Cancel Successfully!", "OK");
+                        // Only on success is the list refreshed, so a failed cancel leaves the row
+                        // shown.
+                        GetMyPunchstatus();
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    await DisplayAlert("RalriTorAttApp", "Punch Cancel Successfully!", "OK");
-                    // Only on success is the list refreshed, so a failed cancel leaves the row
-                    // shown.
-                    GetMyPunchstatus();
+                    await DisplayAlert("Info", ex.Message.ToString(), "OK");
                 }
             }
             // The shared response string is cleared even when the user declines the cancel.
@@ -239,31 +253,38 @@ namespace DalsaNor.Views
 
         public async void GetReportingPunchInfo()
         {
-            // This uses the same status codes as the employee tab, read from the manager-side
-            // radios.
-            string validateStatus = "N";
-            if (radReqPending.IsChecked == true)
-            { validateStatus = "N"; }
-            else if (radReqApproved.IsChecked == true)
-            { validateStatus = "Y"; }
-            else if (radReqNotApproved.IsChecked == true)
-            { validateStatus = "E"; }
-            else if (radReqAll.IsChecked == true)
-            { validateStatus = "ALL"; }
-            else
-            { validateStatus = "N"; }
+            try
+            {
+                // This uses the same status codes as the employee tab, read from the manager-side
+                // radios.
+                string validateStatus = "N";
+                if (radReqPending.IsChecked == true)
+                { validateStatus = "N"; }
+                else if (radReqApproved.IsChecked == true)
+                { validateStatus = "Y"; }
+                else if (radReqNotApproved.IsChecked == true)
+                { validateStatus = "E"; }
+                else if (radReqAll.IsChecked == true)
+                { validateStatus = "ALL"; }
+                else
+                { validateStatus = "N"; }
 
-            var content = new StringContent(JsonConvert.SerializeObject(new ReprotingPunch() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startReqDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endReqDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
-            HttpClient client = new HttpClient();
-            List<ReprotingPunch> PunchList = JsonConvert.DeserializeObject<List<ReprotingPunch>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetRequestPunchStatus", content)).Content.ReadAsStringAsync());
-            if (PunchList.Count != 0)
-            {
-                PunchRequestList.ItemsSource = PunchList;
-                PunchRequestList.IsVisible = true;
+                var content = new StringContent(JsonConvert.SerializeObject(new ReprotingPunch() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startReqDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endReqDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+                HttpClient client = new HttpClient();
+                List<ReprotingPunch> PunchList = JsonConvert.DeserializeObject<List<ReprotingPunch>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetRequestPunchStatus", content)).Content.ReadAsStringAsync());
+                if (PunchList?.Count > 0)
+                {
+                    PunchRequestList.ItemsSource = PunchList;
+                    PunchRequestList.IsVisible = true;
+                }
+                else
+                {
+                    PunchRequestList.IsVisible = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                PunchRequestList.IsVisible = false;
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
             }
 
         }
@@ -290,7 +311,7 @@ namespace DalsaNor.Views
                     GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
                     GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
                     // This uses the same positional parse as a punch post. Any failure here,
-                    // including a short reply, falls into the empty catch with no message.
+                    // including a short reply, falls into the catch and is shown.
                     if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
                     {
                         await DisplayAlert("RalriTorAttApp", "Punch Approved ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
@@ -305,9 +326,9 @@ namespace DalsaNor.Views
                     }
                     GlobalVariables.strRES = string.Empty;
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("Info", ex.Message.ToString(), "OK");
                 }
             }
         }
@@ -339,9 +360,9 @@ namespace DalsaNor.Views
                 }
                 GlobalVariables.strRES = string.Empty;
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("Info", ex.Message.ToString(), "OK");
                 }
             }
         }
