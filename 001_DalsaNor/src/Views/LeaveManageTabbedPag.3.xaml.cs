@@ -52,39 +52,44 @@ namespace DalsaNor.Views
 
         public async void LvCancel(object sender, EventArgs e)
         {
-            // The cancel action can come from a Button or a MenuItem. The cast to int requires the
-            // bound RAPD_ID to be a boxed int, and it throws when the parameter is null.
-            var commandParameter = (sender as Button)?.CommandParameter ?? (sender as MenuItem)?.CommandParameter;
-            cwShow.selectedLV = (int)commandParameter;
-
-            string account = await SecureStorage.GetAsync(ItemList.MyAccount);
-            List<System.Collections.Generic.KeyValuePair<string, string>> kvList = new List<System.Collections.Generic.KeyValuePair<string, string>>();
-            // The keys come from nameof, so the server receives "account" and "selectedLV".
-            // Renaming either variable or property changes the request parameters.
-            kvList.Add(new System.Collections.Generic.KeyValuePair<string, string>(nameof(account), account));
-            kvList.Add(new System.Collections.Generic.KeyValuePair<string, string>(nameof(cwShow.selectedLV), cwShow.selectedLV.ToString()));
-
-            ApiServices apiServices = new ApiServices();
-            var mascontent = await apiServices.GetDataFromAPI("CancleLeaveByUser", kvList);
-
-            // The response body is expected to be a LeaveManage JSON object that carries the alert
-            // text.
-            LeaveManage autoString = JsonConvert.DeserializeObject<LeaveManage>(mascontent.Content);
-
-            await DisplayAlert("ระบบแจ้งเตือน", autoString.AlertText, "ปิด");
-
-            // Under the Shell the stack's root slot is null, so this page stands in for it there.
-            var r = Navigation.NavigationStack.Last() ?? this;
-            // Page does not override ToString here, so it returns the full type name. The check
-            // matches only when this page type is on top of the stack, and then a fresh instance
-            // is pushed so the list loads again.
-            if (r.ToString() == "DalsaNor.Views.LeaveManageTabbedPag")
+            try
             {
-                LeaveManageTabbedPag Contact = new LeaveManageTabbedPag();
-                await this.Navigation.PushAsync(Contact);
+                // The cancel action can come from a Button or a MenuItem. The cast to int requires the
+                // bound RAPD_ID to be a boxed int, and it throws when the parameter is null.
+                var commandParameter = (sender as Button)?.CommandParameter ?? (sender as MenuItem)?.CommandParameter;
+                cwShow.selectedLV = (int)commandParameter;
+
+                string account = await SecureStorage.GetAsync(ItemList.MyAccount);
+                List<System.Collections.Generic.KeyValuePair<string, string>> kvList = new List<System.Collections.Generic.KeyValuePair<string, string>>();
+                // The keys come from nameof, so the server receives "account" and "selectedLV".
+                // Renaming either variable or property changes the request parameters.
+                kvList.Add(new System.Collections.Generic.KeyValuePair<string, string>(nameof(account), account));
+                kvList.Add(new System.Collections.Generic.KeyValuePair<string, string>(nameof(cwShow.selectedLV), cwShow.selectedLV.ToString()));
+
+                ApiServices apiServices = new ApiServices();
+                var mascontent = await apiServices.GetDataFromAPI("CancleLeaveByUser", kvList);
+
+                // The response body is expected to be a LeaveManage JSON object that carries the alert
+                // text.
+                LeaveManage autoString = JsonConvert.DeserializeObject<LeaveManage>(mascontent.Content);
+
+                await DisplayAlert("ระบบแจ้งเตือน", autoString.AlertText, "ปิด");
+
+                // Under the Shell the stack's root slot is null, so this page stands in for it there.
+                var r = Navigation.NavigationStack.Last() ?? this;
+                // Page does not override ToString here, so it returns the full type name. The check
+                // matches only when this page type is on top of the stack, and then a fresh instance
+                // is pushed so the list loads again.
+                if (r.ToString() == "DalsaNor.Views.LeaveManageTabbedPag")
+                {
+                    LeaveManageTabbedPag Contact = new LeaveManageTabbedPag();
+                    await this.Navigation.PushAsync(Contact);
+                }
             }
-
-
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
+            }
         }
 
         private IValueConverter FindConverter(string key)
@@ -120,7 +125,7 @@ namespace DalsaNor.Views
             details.Children.Add(CreateLeaveLabel(new Binding("FromDate", converter: dateConverter, stringFormat: "FromDate : {0:F0}")));
             details.Children.Add(CreateLeaveLabel(new Binding("ToDate", converter: dateConverter, stringFormat: "ToDate : {0:F0}")));
             details.Children.Add(CreateLeaveLabel(new Binding("Reason", stringFormat: "Leave : {0:F0}")));
-            details.Children.Add(CreateLeaveLabel(new Binding("Reason", stringFormat: "Duration : {0:F0}")));
+            details.Children.Add(CreateLeaveLabel(new Binding("NoOfHour", stringFormat: "Duration : {0:F0}")));
             details.Children.Add(CreateLeaveLabel(new Binding("Reason", stringFormat: "Reason : {0:F0}")));
 
             var cancelButton = new Button { Text = "Cancle" };

@@ -482,69 +482,90 @@ namespace DalsaNor.Views
 
         public async void GetLeaveBalance()
         {
-            var content = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster() { EMPM_PayCode = GlobalVariables.UserPaycode }), System.Text.Encoding.UTF8, "application/json");
-            HttpClient client = new HttpClient();
-            List<LeaveManage> BalanceList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetLeaveBalance", content)).Content.ReadAsStringAsync());
-            if (BalanceList.Count != 0)
+            try
             {
-                MyLeaveBalList.ItemsSource = BalanceList;
-                MyLeaveBalList.IsVisible = true;
+                var content = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster() { EMPM_PayCode = GlobalVariables.UserPaycode }), System.Text.Encoding.UTF8, "application/json");
+                HttpClient client = new HttpClient();
+                List<LeaveManage> BalanceList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetLeaveBalance", content)).Content.ReadAsStringAsync());
+                if (BalanceList?.Count > 0)
+                {
+                    MyLeaveBalList.ItemsSource = BalanceList;
+                    MyLeaveBalList.IsVisible = true;
+                }
+                else
+                {
+                    MyLeaveBalList.IsVisible = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                MyLeaveBalList.IsVisible = false;
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
             }
         }
 
         public async void GetMyLeavestatus()
         {
-            // The radio state is mapped to a status code: N pending, Y approved, E not approved,
-            // ALL everything. If no radio is checked, it falls back to N.
-            string validateStatus = "N";
-            if (radPending.IsChecked == true)
-            { validateStatus = "N"; }
-            else if (radApproved.IsChecked == true)
-            { validateStatus = "Y"; }
-            else if (radNotApproved.IsChecked == true)
-            { validateStatus = "E"; }
-            else if (radAll.IsChecked == true)
-            { validateStatus = "ALL"; }
-            var content = new StringContent(JsonConvert.SerializeObject(new PunchStatus() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
-            HttpClient client = new HttpClient();
-            List<LeaveManage> LeaveList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetMyLeaveStatus", content)).Content.ReadAsStringAsync());
-            if (LeaveList.Count != 0)
+            try
             {
-                LvStatusList.ItemsSource = LeaveList;
-                LvStatusList.IsVisible = true;
+                // The radio state is mapped to a status code: N pending, Y approved, E not approved,
+                // ALL everything. If no radio is checked, it falls back to N.
+                string validateStatus = "N";
+                if (radPending.IsChecked == true)
+                { validateStatus = "N"; }
+                else if (radApproved.IsChecked == true)
+                { validateStatus = "Y"; }
+                else if (radNotApproved.IsChecked == true)
+                { validateStatus = "E"; }
+                else if (radAll.IsChecked == true)
+                { validateStatus = "ALL"; }
+                var content = new StringContent(JsonConvert.SerializeObject(new PunchStatus() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+                HttpClient client = new HttpClient();
+                List<LeaveManage> LeaveList = JsonConvert.DeserializeObject<List<LeaveManage>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetMyLeaveStatus", content)).Content.ReadAsStringAsync());
+                if (LeaveList?.Count > 0)
+                {
+                    LvStatusList.ItemsSource = LeaveList;
+                    LvStatusList.IsVisible = true;
+                }
+                else
+                {
+                    LvStatusList.IsVisible = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                LvStatusList.IsVisible = false;
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
             }
         }
 
         public async void GetReportingLeaveInfo()
         {
-            string validateStatus = "N";
-            if (radReqPending.IsChecked == true)
-            { validateStatus = "N"; }
-            else if (radReqApproved.IsChecked == true)
-            { validateStatus = "Y"; }
-            else if (radReqNotApproved.IsChecked == true)
-            { validateStatus = "E"; }
-            else if (radReqAll.IsChecked == true)
-            { validateStatus = "ALL"; }
-            var content = new StringContent(JsonConvert.SerializeObject(new ReprotingPunch() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startReqDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endReqDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
-            HttpClient client = new HttpClient();
-            List<ReprotingPunch> LeaveList = JsonConvert.DeserializeObject<List<ReprotingPunch>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetRequestLeaveStatus", content)).Content.ReadAsStringAsync());
-            if (LeaveList.Count != 0)
+            try
             {
-                PunchRequestList.ItemsSource = LeaveList;
-                PunchRequestList.IsVisible = true;
+                string validateStatus = "N";
+                if (radReqPending.IsChecked == true)
+                { validateStatus = "N"; }
+                else if (radReqApproved.IsChecked == true)
+                { validateStatus = "Y"; }
+                else if (radReqNotApproved.IsChecked == true)
+                { validateStatus = "E"; }
+                else if (radReqAll.IsChecked == true)
+                { validateStatus = "ALL"; }
+                var content = new StringContent(JsonConvert.SerializeObject(new ReprotingPunch() { RAPD_BioID = GlobalVariables.UserPaycode, fromdate = startReqDatePicker.Date.ToString("yyyy-MM-dd"), Todate = endReqDatePicker.Date.ToString("yyyy-MM-dd"), Status = validateStatus }), System.Text.Encoding.UTF8, "application/json");
+                HttpClient client = new HttpClient();
+                List<ReprotingPunch> LeaveList = JsonConvert.DeserializeObject<List<ReprotingPunch>>(await (await client.PostAsync(GlobalVariables.ApiUrl + "/GetRequestLeaveStatus", content)).Content.ReadAsStringAsync());
+                if (LeaveList?.Count > 0)
+                {
+                    PunchRequestList.ItemsSource = LeaveList;
+                    PunchRequestList.IsVisible = true;
+                }
+                else
+                {
+                    PunchRequestList.IsVisible = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                PunchRequestList.IsVisible = false;
+                await DisplayAlert("Info", ex.Message.ToString(), "OK");
             }
         }
 
@@ -590,9 +611,9 @@ namespace DalsaNor.Views
                     }
                     GlobalVariables.strRES = string.Empty;
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("Info", ex.Message.ToString(), "OK");
                 }
             }
         }
