@@ -172,38 +172,45 @@ namespace DalsaNor.Views
 
         public async void btnSave_clicked(object sender, EventArgs e)
         {
-            if (lblLat.Text.Trim() == "")
+            try
             {
-                return;
-            }
-            var st = JsonConvert.SerializeObject(new MyLocation
-            {
-                Userid = GlobalVariables.UserPaycode,
-                latitude = lblLat.Text,
-                longitude = lblLong.Text,
-                PDateTime = DateTime.Now
-            });
+                if (lblLat.Text.Trim() == "")
+                {
+                    return;
+                }
+                var st = JsonConvert.SerializeObject(new MyLocation
+                {
+                    Userid = GlobalVariables.UserPaycode,
+                    latitude = lblLat.Text,
+                    longitude = lblLong.Text,
+                    PDateTime = DateTime.Now
+                });
 
-            string value = string.Format("\"{0}\"", "location");
-            var content = "{" + value + ":" + st + "}";
+                string value = string.Format("\"{0}\"", "location");
+                var content = "{" + value + ":" + st + "}";
 
-            HttpContent cs = new StringContent(content, Encoding.UTF8, "application/json");
-            HttpClient cl = new HttpClient();
-            HttpResponseMessage resp = await cl.PostAsync(GlobalVariables.ApiUrl + "/RegisterLocation", cs);
-            GlobalVariables.strRES = await resp.Content.ReadAsStringAsync();
-            GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
-            GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
-            GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
+                HttpContent cs = new StringContent(content, Encoding.UTF8, "application/json");
+                HttpClient cl = new HttpClient();
+                HttpResponseMessage resp = await cl.PostAsync(GlobalVariables.ApiUrl + "/RegisterLocation", cs);
+                GlobalVariables.strRES = await resp.Content.ReadAsStringAsync();
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
+                GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
 
-            if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
-            {
-                await DisplayAlert("RalriTorAttApp", "Location Not Registered ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+                {
+                    await DisplayAlert("RalriTorAttApp", "Location Not Registered ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                }
+                else
+                {
+                    await DisplayAlert("RalriTorAttApp", "Location Registered Successfully!", "OK");
+                }
+                GlobalVariables.strRES = "";
             }
-            else
+            catch (Exception ex)
             {
-                await DisplayAlert("RalriTorAttApp", "Location Registered Successfully!", "OK");
+                await DisplayAlert("Faild", ex.Message, "OK");
             }
-            GlobalVariables.strRES = "";
         }
 
     }
