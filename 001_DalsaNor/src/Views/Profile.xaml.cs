@@ -20,7 +20,7 @@ namespace DalsaNor.Views
 
         /// <summary>
         /// Async void, called from the constructor without awaiting: the page shows before data
-        /// arrives, and any failure is swallowed below, leaving the list empty.
+        /// arrives, and any failure is shown below as a message, leaving the list empty.
         /// </summary>
         public async void GetEmpDetails()
         {
@@ -42,9 +42,9 @@ namespace DalsaNor.Views
                 lstEmpMaster = JsonConvert.DeserializeObject<List<EmployeeMaster>>(responsestring);
                 LvEmpDetailList.ItemsSource = lstEmpMaster;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
             }
         }
     }
