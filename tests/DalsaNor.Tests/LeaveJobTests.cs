@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using StandIn;
 using Xunit;
 
 namespace DalsaNor.Tests
@@ -169,6 +171,38 @@ namespace DalsaNor.Tests
             Phone.Do("time 2 18:31");
             Answer("tap 4", "RalriTorAttApp: Punch Post Successfully!", "ok");
             Answer("tap 4", "RalriTorAttApp: Punch Already Posted!", "ok");
+        }
+
+        // With the service stopped, cancelling a pending row, viewing the own and the request lists of both pages,
+        // and registering a location each tell the person in an alert; the app goes on.
+        [Fact]
+        public async Task AnUnreachableServiceIsToldInAnAlert()
+        {
+            DeviceState.SetFix(13.05, 77.7);
+            StartSaved("1002", "pass1002");
+            var cancel = new[] { ("Manage Missed Punch", 2), ("Manage Leave", 3) }.Select(p =>
+            {
+                Phone.Do("go " + p.Item1);
+                Phone.Do("tab " + p.Item2);
+                Phone.Do("date 5 2026-11-01");
+                Phone.Do("date 6 2026-12-31");
+                return Tap(Row(Phone.Do("tap 7"), "Button: Cancle"), "Cancle");
+            }).ToArray();
+            await Server.StopAsync();
+
+            Phone.Do("go Manage Missed Punch");
+            Assert.Contains("!! ALERT Info: ", Answer(cancel[0], "Warning: Are you sure to Cancle this Punch", "yes"));
+            Phone.Do("ok");
+            Answer("tap 7", "Info: ", "ok");
+            Phone.Do("tab 3");
+            Answer("tap 7", "Info: ", "ok");
+            Phone.Do("go Manage Leave");
+            Answer(cancel[1], "Info: ", "ok");
+            Answer("tap 7", "Info: ", "ok");
+            Phone.Do("tab 4");
+            Answer("tap 7", "Info: ", "ok");
+            Phone.Do("go RegisterLocation");
+            Assert.DoesNotContain("!!", Answer("tap 1", "Faild: ", "ok"));
         }
     }
 }
