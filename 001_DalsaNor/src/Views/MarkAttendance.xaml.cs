@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Globalization;
 using DalsaNor.Models;
 using System.Text;
 using System.Threading;
@@ -57,7 +58,7 @@ namespace DalsaNor.Views
             isRowEven = !isRowEven;
         }
 
-        public  async void CheckCurrentLocation()
+        public  async Task CheckCurrentLocation()
         {
             try
             {
@@ -87,7 +88,7 @@ namespace DalsaNor.Views
                     }
                     else
                     {
-                        InsUnAuthData();
+                        await InsUnAuthData();
 
                         await DisplayAlert("RalriTorAttApp", "You have not any Authorised punch Location.!", "OK");
                         return;
@@ -98,10 +99,10 @@ namespace DalsaNor.Views
                     GlobalVariables.AuthPunch = "";
 
                     //Distance calculation
-                    double ppointsDist = distance(Convert.ToDouble(lblLat.Text),
-                              Convert.ToDouble(lblLong.Text),
-                              Convert.ToDouble(jsonDataCollection[i].DCLM_Latitude),
-                              Convert.ToDouble(jsonDataCollection[i].DCLM_Longitude), 'K');
+                    double ppointsDist = distance(Convert.ToDouble(lblLat.Text, CultureInfo.InvariantCulture),
+                              Convert.ToDouble(lblLong.Text, CultureInfo.InvariantCulture),
+                              Convert.ToDouble(jsonDataCollection[i].DCLM_Latitude, CultureInfo.InvariantCulture),
+                              Convert.ToDouble(jsonDataCollection[i].DCLM_Longitude, CultureInfo.InvariantCulture), 'K');
                     try
                     {
                         string urlRes = JsonConvert.SerializeObject(new Mob_Att_Distance
@@ -114,7 +115,7 @@ namespace DalsaNor.Views
                             Longitude_N = lblLong.Text,
                             DifFlag = "K",
                             Distance = ppointsDist,
-                            OFFICEPUNCH = Convert.ToDateTime(lblDate.Text + " " + lblTime.Text)
+                            OFFICEPUNCH = Convert.ToDateTime(lblDate.Text + " " + lblTime.Text, CultureInfo.InvariantCulture)
                         });
 
                         string str = string.Format("\"{0}\"", "AttDistance");
@@ -134,7 +135,7 @@ namespace DalsaNor.Views
                         ppointsDist = ppointsDist * 1000;
                         if (GlobalVariables.IsGeoFencingCheck == "Y")
                         {
-                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious))
+                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
                             {
                                 GlobalVariables.AuthPunch = "OK";
                                 GlobalVariables.LocID = jsonDataCollection[i].LocationId;
@@ -151,8 +152,9 @@ namespace DalsaNor.Views
                             GlobalVariables.AuthPunch = "OK";
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        await DisplayAlert("Faild", ex.Message, "OK");
                     }
 
                 }
@@ -174,14 +176,11 @@ namespace DalsaNor.Views
 
             if (GlobalVariables.AuthPunch == "OK")
             {
-                InsPunchinfo();
-                Thread.Sleep(100);
-                await DisplayAlert("RalriTorAttApp", "Punches Post Successfully!", "OK");
-               
+                await InsPunchinfo();
             }
             else if (GlobalVariables.AuthPunch == "NOTOK")
             {
-                InsUnAuthData();
+                await InsUnAuthData();
                 await DisplayAlert("RalriTorAttApp", "Your Punch Location Not Macth with Authorized Location!", "OK");
 
             }
@@ -194,14 +193,14 @@ namespace DalsaNor.Views
 
         public void checkGeoFenc()
         {
-            var uri = new Uri(GlobalVariables.ApiUrl + "GetConfigList");
+            var uri = new Uri(GlobalVariables.ApiUrl + "/GetConfigList");
             HttpClient client = new HttpClient();
             var response = client.GetAsync(uri);
             Task.WaitAll(new[] { response });
             String resVal = response.Result.Content.ReadAsStringAsync().Result;
             resVal=resVal.Replace("{", "").Trim().Replace("}", "").Trim().Replace("\"","");
             Array arrRes = resVal.Split(',');
-            for (int i= 0; i < arrRes.Length-1; i++)
+            for (int i= 0; i < arrRes.Length; i++)
             {
                 string[] ssitem= arrRes.GetValue(i).ToString().Split(':');
                 if(ssitem.GetValue(0).ToString().Contains("ISGeofencing"))
@@ -222,7 +221,7 @@ namespace DalsaNor.Views
             {
                 double theta = lon1 - lon2;
                 double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-                dist = Math.Acos(dist);
+                dist = Math.Acos(Math.Min(dist, 1));
                 dist = rad2deg(dist);
                 dist = dist * 60 * 1.1515;
                 if (unit == 'K')
@@ -250,7 +249,7 @@ namespace DalsaNor.Views
             return (rad / Math.PI * 180.0);
         }
 
-        public  async void getLocation()
+        public  async Task getLocation()
         {
 
             try
@@ -261,20 +260,20 @@ namespace DalsaNor.Views
 
                 if (location != null)
                 {
-                    lblLat.Text = location.Latitude.ToString();
-                    lblLong.Text = location.Longitude.ToString();
-                    lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
-                    lblTime.Text = DateTime.Now.ToString("HH:mm:ss");
+                    lblLat.Text = location.Latitude.ToString(CultureInfo.InvariantCulture);
+                    lblLong.Text = location.Longitude.ToString(CultureInfo.InvariantCulture);
+                    lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
+                    lblTime.Text = DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     location = await Geolocation.GetLastKnownLocationAsync();
                     if (location != null)
                     {
-                        lblLat.Text = location.Latitude.ToString();
-                        lblLong.Text = location.Longitude.ToString();
-                        lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
-                        lblTime.Text = DateTime.Now.ToString("HH:mm:ss");
+                        lblLat.Text = location.Latitude.ToString(CultureInfo.InvariantCulture);
+                        lblLong.Text = location.Longitude.ToString(CultureInfo.InvariantCulture);
+                        lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
+                        lblTime.Text = DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -316,11 +315,10 @@ namespace DalsaNor.Views
 
         }
 
-        public  void btn_clicked(object sender, System.EventArgs e)
+        public  async void btn_clicked(object sender, System.EventArgs e)
         {
-            getLocation();
+            await getLocation();
 
-            Thread.Sleep(100);
             try
             {
                 if (lblLat.Text.Trim() == "")
@@ -329,14 +327,15 @@ namespace DalsaNor.Views
                 }
                 
 
+                string geoFencing = GlobalVariables.IsGeoFencingCheck;
                 if (chkauth.IsVisible == true && chkauth.IsChecked == true)
                 {
                     GlobalVariables.IsGeoFencingCheck = "N";
                 }
 
-                CheckCurrentLocation();
+                await CheckCurrentLocation();
+                GlobalVariables.IsGeoFencingCheck = geoFencing;
                
-                Thread.Sleep(100);
                 GetTodayPunchList();
                 if (GlobalVariables.AuthPunch.Trim() == "")
                 {
@@ -361,11 +360,11 @@ namespace DalsaNor.Views
 
 
 
-        public   async void InsPunchinfo()
+        public   async Task InsPunchinfo()
         {
             try
             {
-                 MyAddress();
+                 await MyAddress();
             }
             catch
             { }
@@ -397,19 +396,30 @@ namespace DalsaNor.Views
                 var response = await client.PostAsync(GlobalVariables.ApiUrl+ "/insPunchInfo", content);
 
                 var val = await response.Content.ReadAsStringAsync();
+                val = val.Replace("{", "").Replace("}", "").Replace("\"", string.Empty);
 
+                if (val.Split(':').GetValue(3).ToString() != "Yes")
+                {
+                    await DisplayAlert("RalriTorAttApp", "Punches Not Post ! Error - " + val.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+                }
+                else
+                {
+                    await DisplayAlert("RalriTorAttApp", "Punches Post Successfully!", "OK");
+                }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                await DisplayAlert("RalriTorAttApp", "Punches Not Post ! Error - " + ex.Message, "OK");
+            }
 
 
         }
 
-        public async void InsUnAuthData()
+        public async Task InsUnAuthData()
         {
             try
             {
-                MyAddress();
+                await MyAddress();
             }
             catch
             { }
@@ -442,8 +452,10 @@ namespace DalsaNor.Views
 
                 var val = await response.Content.ReadAsStringAsync();
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                await DisplayAlert("RalriTorAttApp", "Punches Not Post ! Error - " + ex.Message, "OK");
+            }
 
 
         }
@@ -452,7 +464,7 @@ namespace DalsaNor.Views
 
 
 
-        public async void MyAddress()
+        public async Task MyAddress()
         {
           
             if (lblLat.Text!="" )
@@ -507,26 +519,32 @@ namespace DalsaNor.Views
 
         public async void checkAnyLoc()
         {
-
-            StringContent content = new StringContent(JsonConvert.SerializeObject(
-                new EmployeeMaster
-                {
-                    EMPM_PayCode = GlobalVariables.UserPaycode
-                }
-                ), Encoding.UTF8, "application/json");
-
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", content);
-            string val = await response.Content.ReadAsStringAsync();
-
-            List<EmployeeMaster> jsonDataCollection = JsonConvert.DeserializeObject<List<EmployeeMaster>>(val);
-            if (jsonDataCollection.Count != 0)
+            try
             {
-                if (jsonDataCollection[0].EMPM_IsAuthorized == "1")
+                StringContent content = new StringContent(JsonConvert.SerializeObject(
+                    new EmployeeMaster
+                    {
+                        EMPM_PayCode = GlobalVariables.UserPaycode
+                    }
+                    ), Encoding.UTF8, "application/json");
+
+                HttpClient client = new HttpClient();
+                HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", content);
+                string val = await response.Content.ReadAsStringAsync();
+
+                List<EmployeeMaster> jsonDataCollection = JsonConvert.DeserializeObject<List<EmployeeMaster>>(val);
+                if (jsonDataCollection.Count != 0)
                 {
-                    chkauth.IsVisible = true;
-                    lblauth.IsVisible = true;
+                    if (jsonDataCollection[0].EMPM_IsAuthorized == "1")
+                    {
+                        chkauth.IsVisible = true;
+                        lblauth.IsVisible = true;
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Faild", ex.Message, "OK");
             }
 
 
