@@ -3,8 +3,10 @@ using Newtonsoft.Json;
 using Plugin.Geolocator;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -49,7 +51,7 @@ namespace DalsaNor.Views
             isRowEven = !isRowEven;
         }
 
-        public async void CheckCurrentLocation()
+        public async Task CheckCurrentLocation()
         {
             try
             {
@@ -74,7 +76,7 @@ namespace DalsaNor.Views
                     }
                     else
                     {
-                        InsUnAuthData();
+                        await InsUnAuthData();
                         await this.DisplayAlert("RalriTorAttApp", "You have not any Authorised punch Location.!", "OK");
                         return;
                     }
@@ -83,7 +85,7 @@ namespace DalsaNor.Views
                 for (int i = 0; i < jsonDataCollection.Count; i++)
                 {
                     GlobalVariables.AuthPunch = "";
-                    double ppointsDist = distance(Convert.ToDouble(lblLat.Text), Convert.ToDouble(lblLong.Text), Convert.ToDouble(jsonDataCollection[i].DCLM_Latitude), Convert.ToDouble(jsonDataCollection[i].DCLM_Longitude), 'K');
+                    double ppointsDist = distance(Convert.ToDouble(lblLat.Text, CultureInfo.InvariantCulture), Convert.ToDouble(lblLong.Text, CultureInfo.InvariantCulture), Convert.ToDouble(jsonDataCollection[i].DCLM_Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(jsonDataCollection[i].DCLM_Longitude, CultureInfo.InvariantCulture), 'K');
                     //Get Distance
                     try
                     {
@@ -98,7 +100,7 @@ namespace DalsaNor.Views
                             Longitude_N = lblLong.Text,
                             DifFlag = "K",
                             Distance = ppointsDist,
-                            OFFICEPUNCH = Convert.ToDateTime(lblDate.Text + " " + lblTime.Text)
+                            OFFICEPUNCH = Convert.ToDateTime(lblDate.Text + " " + lblTime.Text, CultureInfo.InvariantCulture)
                         });
 
                         string value1 = string.Format("\"{0}\"", "AttDistance");
@@ -114,7 +116,7 @@ namespace DalsaNor.Views
 
                         if (GlobalVariables.IsGeoFencingCheck == "Y")
                         {
-                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious))
+                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
                             {
                                 GlobalVariables.AuthPunch = "OK";
                                 GlobalVariables.LocID = jsonDataCollection[i].LocationId;
@@ -132,8 +134,9 @@ namespace DalsaNor.Views
                         }
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        await this.DisplayAlert("Faild", ex.Message, "OK");
                     }
                 }
             }
@@ -156,12 +159,11 @@ namespace DalsaNor.Views
 
             if (GlobalVariables.AuthPunch == "OK")
             {
-                InsPunchinfo();
-                System.Threading.Thread.Sleep(100);
+                await InsPunchinfo();
             }
             else if (GlobalVariables.AuthPunch == "NOTOK")
             {
-                InsUnAuthData();
+                await InsUnAuthData();
             }
             else
             {
@@ -172,13 +174,13 @@ namespace DalsaNor.Views
 
         public void checkGeoFenc()
         {
-            var uri = new Uri(GlobalVariables.ApiUrl + "GetConfigList");
+            var uri = new Uri(GlobalVariables.ApiUrl + "/GetConfigList");
             var client = new HttpClient();
             var json = client.GetAsync(uri);
             System.Threading.Tasks.Task.WaitAll(json);
 
             var response = json.Result.Content.ReadAsStringAsync().Result.Replace("{", "").Trim().Replace("}", "").Trim().Replace("\"", "").Split(',');
-            for (int i = 0; i < response.Length - 1; i++)
+            for (int i = 0; i < response.Length; i++)
             {
                 string[] vars = response.GetValue(i).ToString().Split(':');
 
@@ -199,7 +201,7 @@ namespace DalsaNor.Views
             {
                 double theta = lon1 - lon2;
                 double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-                dist = Math.Acos(dist);
+                dist = Math.Acos(Math.Min(dist, 1));
                 dist = rad2deg(dist);
                 dist = dist * 60 * 1.1515;
                 if (unit == 'K')
@@ -224,7 +226,7 @@ namespace DalsaNor.Views
             return (rad / Math.PI * 180.0);
         }
 
-        public async void getLocation()
+        public async Task getLocation()
         {
             try
             {
@@ -233,17 +235,17 @@ namespace DalsaNor.Views
                 var location1 = await Xamarin.Essentials.Geolocation.GetLastKnownLocationAsync();
                 if (location != null)
                 {
-                    lblLat.Text = location.Latitude.ToString();
-                    lblLong.Text = location.Longitude.ToString();
-                    lblDate.Text = (DateTime.Now).ToString("dd-MMM-yyyy");
-                    lblTime.Text = (DateTime.Now).ToString("HH:mm:ss");
+                    lblLat.Text = location.Latitude.ToString(CultureInfo.InvariantCulture);
+                    lblLong.Text = location.Longitude.ToString(CultureInfo.InvariantCulture);
+                    lblDate.Text = (DateTime.Now).ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
+                    lblTime.Text = (DateTime.Now).ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 else if ((location1 = await Xamarin.Essentials.Geolocation.GetLastKnownLocationAsync()) != null)
                 {
-                    lblLat.Text = location1.Latitude.ToString();
-                    lblLong.Text = location1.Longitude.ToString();
-                    lblDate.Text = (DateTime.Now).ToString("dd-MMM-yyyy");
-                    lblTime.Text = (DateTime.Now).ToString("HH:mm:ss");
+                    lblLat.Text = location1.Latitude.ToString(CultureInfo.InvariantCulture);
+                    lblLong.Text = location1.Longitude.ToString(CultureInfo.InvariantCulture);
+                    lblDate.Text = (DateTime.Now).ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
+                    lblTime.Text = (DateTime.Now).ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 }
             }
             catch (Xamarin.Essentials.FeatureNotSupportedException fnsEx)
@@ -290,11 +292,9 @@ namespace DalsaNor.Views
             }
         }
 
-        public void btn_clicked(Object sender, EventArgs e)
+        public async void btn_clicked(Object sender, EventArgs e)
         {
-            getLocation();
-
-            System.Threading.Thread.Sleep(100);
+            await getLocation();
 
             try
             {
@@ -302,12 +302,13 @@ namespace DalsaNor.Views
                 {
                     return;
                 }
+                string geoFencing = GlobalVariables.IsGeoFencingCheck;
                 if (chkauth.IsVisible && chkauth.IsChecked == true)
                 {
                     GlobalVariables.IsGeoFencingCheck = "N";
                 }
-                CheckCurrentLocation();
-                System.Threading.Thread.Sleep(100);
+                await CheckCurrentLocation();
+                GlobalVariables.IsGeoFencingCheck = geoFencing;
                 GetTodayPunchList();
 
                 if (GlobalVariables.AuthPunch.Trim()=="")
@@ -317,8 +318,8 @@ namespace DalsaNor.Views
 
                 chkauth.IsChecked = false;
 
-                radIN.IsVisible = false;
-                radOUT.IsVisible = false;
+                radIN.IsChecked = false;
+                radOUT.IsChecked = false;
             }
             catch (Exception ex)
             {
@@ -339,19 +340,21 @@ namespace DalsaNor.Views
 
         }
 
-        public async void InsPunchinfo()
+        public async Task InsPunchinfo()
         {
             try
             {
-                MyAddress();
+                await MyAddress();
             }
             catch { }
             string b64Photo = "";
             try
             {
-                System.IO.BinaryReader reader = new System.IO.BinaryReader(_mediaFile.GetStream());
-                byte[] photoByte = reader.ReadBytes((int)_mediaFile.GetStream().Length);
-                b64Photo = Convert.ToBase64String(photoByte, 0, photoByte.Length);
+                using (System.IO.BinaryReader reader = new System.IO.BinaryReader(_mediaFile.GetStream()))
+                {
+                    byte[] photoByte = reader.ReadBytes((int)reader.BaseStream.Length);
+                    b64Photo = Convert.ToBase64String(photoByte, 0, photoByte.Length);
+                }
             }
             catch
             { }
@@ -407,16 +410,17 @@ namespace DalsaNor.Views
                 }
                 GlobalVariables.strRES = "";
             }
-            catch
+            catch (Exception ex)
             {
+                await this.DisplayAlert("RalriTorAttApp", "Punches Not Post ! Error - " + ex.Message, "OK");
             }
         }
 
-        public async void InsUnAuthData()
+        public async Task InsUnAuthData()
         {
             try
             {
-                MyAddress();
+                await MyAddress();
             }
             catch { }
 
@@ -434,9 +438,11 @@ namespace DalsaNor.Views
                 string b64Photo = "";
                 try
                 {
-                    System.IO.BinaryReader reader = new System.IO.BinaryReader(_mediaFile.GetStream());
-                    byte[] photoByte = reader.ReadBytes((int)_mediaFile.GetStream().Length);
-                    b64Photo = Convert.ToBase64String(photoByte, 0, photoByte.Length);
+                    using (System.IO.BinaryReader reader = new System.IO.BinaryReader(_mediaFile.GetStream()))
+                    {
+                        byte[] photoByte = reader.ReadBytes((int)reader.BaseStream.Length);
+                        b64Photo = Convert.ToBase64String(photoByte, 0, photoByte.Length);
+                    }
                 }
                 catch
                 { }
@@ -479,12 +485,13 @@ namespace DalsaNor.Views
                 }
                 GlobalVariables.strRES = "";
             }
-            catch
+            catch (Exception ex)
             {
+                await this.DisplayAlert("RalriTorAttApp", "Punches Not Post ! Error - " + ex.Message, "OK");
             }
         }
 
-        public async void MyAddress()
+        public async Task MyAddress()
         {
             if (lblLat.Text != "")
             {
@@ -557,7 +564,7 @@ namespace DalsaNor.Views
                     CompressionQuality = 40,
                     CustomPhotoSize = 35,
                     PhotoSize = Plugin.Media.Abstractions.PhotoSize.Small,
-                    Name = GlobalVariables.UserPaycode + "_" + System.DateTime.Now.ToString() + ".jpg",
+                    Name = GlobalVariables.UserPaycode + "_" + System.DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".jpg",
                     DefaultCamera = Plugin.Media.Abstractions.CameraDevice.Rear
                 }).ConfigureAwait(true); ;
                 if (_mediaFile == null)
@@ -601,29 +608,36 @@ namespace DalsaNor.Views
 
         public async void checkAnyLoc()
         {
-            HttpContent con = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster { EMPM_PayCode = GlobalVariables.UserPaycode }), Encoding.UTF8, "application/json");
-            HttpClient clien = new HttpClient();
-            HttpResponseMessage respe = await clien.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", con);
-            string rsk = await respe.Content.ReadAsStringAsync();
-
-            var jsondaZ = rsk;
-
-            var jsonData = JsonConvert.DeserializeObject<List<EmployeeMaster>>(jsondaZ);
-
-            if (jsonData.Count !=0)
+            try
             {
-                if (jsonData[0].EMPM_IsAuthorized== "1")
+                HttpContent con = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster { EMPM_PayCode = GlobalVariables.UserPaycode }), Encoding.UTF8, "application/json");
+                HttpClient clien = new HttpClient();
+                HttpResponseMessage respe = await clien.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", con);
+                string rsk = await respe.Content.ReadAsStringAsync();
+
+                var jsondaZ = rsk;
+
+                var jsonData = JsonConvert.DeserializeObject<List<EmployeeMaster>>(jsondaZ);
+
+                if (jsonData.Count !=0)
                 {
-                    chkauth.IsVisible = true;
-                    lblauth.IsVisible = true;
+                    if (jsonData[0].EMPM_IsAuthorized== "1")
+                    {
+                        chkauth.IsVisible = true;
+                        lblauth.IsVisible = true;
+                    }
+                    if (jsonData[0].EMPM_Is_InOut_Flag == "1")
+                    {
+                        radIN.IsVisible = true;
+                        radOUT.IsVisible = true;
+                        radIN.IsChecked = false;
+                        radOUT.IsChecked = false;
+                    }
                 }
-                if (jsonData[0].EMPM_Is_InOut_Flag == "1")
-                {
-                    radIN.IsVisible = true;
-                    radOUT.IsVisible = true;
-                    radIN.IsChecked = false;
-                    radOUT.IsChecked = false;
-                }
+            }
+            catch (Exception ex)
+            {
+                await this.DisplayAlert("Faild", ex.Message, "OK");
             }
         }
 
