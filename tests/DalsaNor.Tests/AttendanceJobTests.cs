@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using DalsaNor.Models;
 using DalsaNor.Views;
 using Microsoft.AspNetCore.Builder;
@@ -179,6 +181,120 @@ namespace DalsaNor.Tests
             }
             Assert.Contains("!! ALERT RalriTorAttApp: Punches Not Post ! Error - Employee not found  [ok: OK]", Phone.Do("tap 5"));
             Assert.EndsWith(end, Phone.Do("ok"));
+        }
+
+        // A service of the test's own that answers each route with the given body.
+        static WebApplication Service(params (string route, string body)[] routes)
+        {
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            builder.Logging.ClearProviders();
+            var service = builder.Build();
+            foreach (var (route, body) in routes)
+            {
+                service.MapMethods(route, new[] { "GET", "POST" }, () => Results.Content(body, "application/json"));
+            }
+            service.Start();
+            return service;
+        }
+
+        [Theory]
+        [InlineData("MarkPunch", "2", null, "[3] ")]
+        [InlineData("MarkAttendance", "5", "3", "[6] ")]
+        public void ATickedPunchIsPostedListedAndResetSoTheNextPunchIsCheckedAgain(string route, string punch, string radio, string row)
+        {
+            DeviceState.SetFix(13.05, 77.7); // far from both authorised locations
+            StartSaved("1002", "pass1002");
+            Phone.Do("go " + route);
+            Phone.Do("check 1");
+            if (radio != null)
+            {
+                Phone.Do("tap " + radio);
+            }
+            Assert.Contains("!! ALERT RalriTorAttApp: Punches Post Successfully!  [ok: OK]", Phone.Do("tap " + punch));
+            var screen = Phone.Do("ok");
+            Assert.Contains("[1] [ ]\nAuthorised to Punch", screen);
+            Assert.Contains(row, screen);
+            if (radio != null)
+            {
+                Assert.Contains("[3] ( ) IN\n[4] ( ) OUT", screen);
+            }
+            Assert.Contains("!! ALERT RalriTorAttApp: Your Punch Location Not Macth with Authorized Location!", Phone.Do("tap " + punch));
+        }
+
+        [Theory]
+        [InlineData("MarkPunch", "2")]
+        [InlineData("MarkAttendance", "5")]
+        public void APunchTheServiceRefusesOrAnswersEmptyIsNotShownAsPosted(string route, string punch)
+        {
+            DeviceState.SetFix(12.9716, 77.5946);
+            StartSaved("1002", "pass1002");
+            Phone.Do("go " + route);
+            Phone.Do("check 1");
+            Phone.Do(() => GlobalVariables.UserPaycode = "1099"); // no locations and no employee: the service refuses the punch
+            Assert.Contains("!! ALERT RalriTorAttApp: Punches Not Post ! Error - Employee not found  [ok: OK]", Phone.Do("tap " + punch));
+            Phone.Do("ok");
+            var service = Service(("/Location", "[]"), ("/insPunchInfo", ""), ("/GetinsPunchInfo", "[]"));
+            Phone.Do(() => GlobalVariables.ApiUrl = service.Urls.First());
+            Phone.Do("check 1");
+            var screen = Phone.Do("tap " + punch);
+            service.StopAsync().Wait();
+            Assert.Contains("!! ALERT RalriTorAttApp: Punches Not Post ! Error - ", screen);
+        }
+
+        [Theory]
+        [InlineData("MarkPunch")]
+        [InlineData("MarkAttendance")]
+        public async Task MarkAttendanceTellsWhenTheServiceCannotBeReached(string route)
+        {
+            DeviceState.SetFix(12.9716, 77.5946);
+            StartSaved("1002", "pass1002");
+            await Server.StopAsync();
+            var screen = Phone.Do("go " + route);
+            Assert.Contains("!! ALERT Faild: ", screen);
+            Assert.DoesNotContain("The app failed", screen);
+        }
+
+        [Fact]
+        public void GeofencingIsReadFromTheConfigurationWhenItIsTheLastEntry()
+        {
+            StartSaved("1002", "pass1002");
+            var service = Service(("/GetConfigList", "{\"Version\":\"1\",\"ISGeofencing\":\"N\"}"));
+            foreach (var route in new[] { "MarkPunch", "MarkAttendance" })
+            {
+                Phone.Do("go " + route);
+                Phone.Do(() =>
+                {
+                    GlobalVariables.IsGeoFencingCheck = "Y";
+                    var url = GlobalVariables.ApiUrl;
+                    GlobalVariables.ApiUrl = service.Urls.First();
+                    (Phone.Page as MarkAttendance)?.checkGeoFenc();
+                    (Phone.Page as MarkAttendancePhoto)?.checkGeoFenc();
+                    GlobalVariables.ApiUrl = url;
+                });
+                Assert.Equal("N", GlobalVariables.IsGeoFencingCheck);
+            }
+            service.StopAsync().Wait();
+        }
+
+        [Theory]
+        [InlineData("MarkPunch", "2")]
+        [InlineData("MarkAttendance", "5")]
+        public void APunchAtTheOfficeIsAuthorisedOnAPhoneWithADecimalComma(string route, string punch)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                DeviceState.SetFix(12.9716, 77.5946);
+                StartSaved("1002", "pass1002");
+                Phone.Do("go " + route);
+                Assert.Contains("!! ALERT RalriTorAttApp: Punches Post Successfully!  [ok: OK]", Phone.Do("tap " + punch));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
