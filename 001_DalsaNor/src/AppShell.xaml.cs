@@ -37,37 +37,44 @@ namespace DalsaNor
 
         public async void getAutologin()
         {
-            if (System.IO.File.Exists(GlobalVariables.FileUser))
+            try
             {
-                Logindata _dc_UserMaster = new Logindata();
-                _dc_UserMaster.USMA_UserName = System.IO.File.ReadAllText(GlobalVariables.FileUser);
-                _dc_UserMaster.USMA_UserPassword = System.IO.File.ReadAllText(GlobalVariables.FilePwd);
-                var json = JsonConvert.SerializeObject(_dc_UserMaster);
-                var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpClient client = new HttpClient();
-                var response = await client.PostAsync(GlobalVariables.ApiUrl + "/Login", content);
-                var responseString = await response.Content.ReadAsStringAsync();
-                var data = JsonConvert.DeserializeObject<List<Logindata>>(responseString);
-                GlobalVariables.IsGeoFencingCheck = "Y";
-                if (data[0].status == "Yes")
+                if (System.IO.File.Exists(GlobalVariables.FileUser))
                 {
-                    GlobalVariables.UserID = System.IO.File.ReadAllText(GlobalVariables.FileUser);
-                    GlobalVariables.UserPaycode = data[0].USMA_Paycode.Trim();
-                    Application.Current.MainPage = new AppShell();
-                    await Shell.Current.GoToAsync("//Dashboard");
+                    Logindata _dc_UserMaster = new Logindata();
+                    _dc_UserMaster.USMA_UserName = System.IO.File.ReadAllText(GlobalVariables.FileUser);
+                    _dc_UserMaster.USMA_UserPassword = System.IO.File.ReadAllText(GlobalVariables.FilePwd);
+                    var json = JsonConvert.SerializeObject(_dc_UserMaster);
+                    var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+                    HttpClient client = new HttpClient();
+                    var response = await client.PostAsync(GlobalVariables.ApiUrl + "/Login", content);
+                    var responseString = await response.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<List<Logindata>>(responseString);
+                    GlobalVariables.IsGeoFencingCheck = "Y";
+                    if (data[0].status == "Yes")
+                    {
+                        GlobalVariables.UserID = System.IO.File.ReadAllText(GlobalVariables.FileUser);
+                        GlobalVariables.UserPaycode = data[0].USMA_Paycode.Trim();
+                        Application.Current.MainPage = new AppShell();
+                        await Shell.Current.GoToAsync("//Dashboard");
+                    }
+                    else
+                    {
+                        await DisplayAlert("Info", "you Are Inactive", "OK");
+                        Application.Current.MainPage = new AppShell();
+                        await Shell.Current.GoToAsync("//LoginPage");
+                    }
+
                 }
                 else
                 {
-                    await DisplayAlert("Info", "you Are Inactive", "OK");
                     Application.Current.MainPage = new AppShell();
                     await Shell.Current.GoToAsync("//LoginPage");
                 }
-
             }
-            else
+            catch (Exception)
             {
-                Application.Current.MainPage = new AppShell();
-                await Shell.Current.GoToAsync("//LoginPage");
+                await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
             }
         }
 

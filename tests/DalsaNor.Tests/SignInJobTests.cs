@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xunit;
 
@@ -57,6 +58,24 @@ namespace DalsaNor.Tests
             Assert.Equal("1002", Saved("notes1.txt"));
             Assert.Equal("pass1002", Saved("notes2.txt"));
             Assert.StartsWith("== //Dashboard", Phone.Start());
+        }
+
+        [Fact]
+        public async Task SignInJobsTellWhenTheServiceCannotBeReached()
+        {
+            StartSaved("1002", "pass1002");
+            Phone.Do("go Change Password");
+            await Server.StopAsync();
+            Phone.Do("type 1 new1002");
+            Assert.Contains("!! ALERT RalriTorAttApp: Update Password ! Error - Server Connection Error", Phone.Do("tap 3"));
+            Phone.Do("ok");
+            Assert.Equal("pass1002", Saved("notes2.txt"));
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Phone.Do(() => ((AppShell)Shell.Current).getAutologin()));
+            Phone.Do("ok");
+
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Phone.Start());
+            Assert.StartsWith("== //LoginPage", Phone.Do("ok"));
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Login("1002", "pass1002"));
         }
 
         [Theory]

@@ -163,12 +163,9 @@ namespace DalsaNor.Views
                 }
                 await DisplayAlert("Info", "Please enter Correct UserID And Password", "OK");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                if (ex.Message.Contains("Failed to connect"))
-                {
-                    await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
-                }
+                await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
             }
         }
 

@@ -74,7 +74,8 @@ namespace DalsaNor.Views
                 }
                 catch (Exception)
                 {
-
+                    await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
+                    await Shell.Current.GoToAsync("//LoginPage");
                 }
 
             }

@@ -21,35 +21,42 @@ namespace DalsaNor.Views
 
 		public async void btn_clicked(object sender, EventArgs e)
 		{
-			Logindata ld = new Logindata
+			try
 			{
-				USMA_Paycode = GlobalVariables.UserPaycode,
-				USMA_UserPassword = NewPass.Text?.Trim()
-			};
-			string s = JsonConvert.SerializeObject(ld);
-			s = '"' + "log" + '"' + ":" + s;
-			s = "{" + s + "}";
+				Logindata ld = new Logindata
+				{
+					USMA_Paycode = GlobalVariables.UserPaycode,
+					USMA_UserPassword = NewPass.Text?.Trim()
+				};
+				string s = JsonConvert.SerializeObject(ld);
+				s = '"' + "log" + '"' + ":" + s;
+				s = "{" + s + "}";
 
-			var stringcontent = new StringContent(s, Encoding.UTF8, "application/json");
-			var client = new HttpClient();
-			var response = await client.PostAsync(GlobalVariables.ApiUrl + @"/UpdateUserMaster", stringcontent);
-			GlobalVariables.strRES = await response.Content.ReadAsStringAsync();
+				var stringcontent = new StringContent(s, Encoding.UTF8, "application/json");
+				var client = new HttpClient();
+				var response = await client.PostAsync(GlobalVariables.ApiUrl + @"/UpdateUserMaster", stringcontent);
+				GlobalVariables.strRES = await response.Content.ReadAsStringAsync();
 
-			GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
-			GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
-			GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
+				GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
+				GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
+				GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
 
-			if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
-			{
-				await DisplayAlert("RalriTorAttApp", "Update Password ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+				if (GlobalVariables.strRES.Split(':').GetValue(3).ToString() != "Yes")
+				{
+					await DisplayAlert("RalriTorAttApp", "Update Password ! Error - " + GlobalVariables.strRES.Split(':').GetValue(2).ToString().Split(',').GetValue(0).ToString(), "OK");
+				}
+				else
+				{
+					System.IO.File.WriteAllText(GlobalVariables.FileUser, GlobalVariables.UserPaycode);
+					System.IO.File.WriteAllText(GlobalVariables.FilePwd, NewPass.Text.Trim());
+					await DisplayAlert("RalriTorAttApp", "Password Upated Successfully!", "OK");
+				}
+				GlobalVariables.strRES = string.Empty;
 			}
-			else
+			catch (Exception)
 			{
-				System.IO.File.WriteAllText(GlobalVariables.FileUser, GlobalVariables.UserPaycode);
-				System.IO.File.WriteAllText(GlobalVariables.FilePwd, NewPass.Text.Trim());
-				await DisplayAlert("RalriTorAttApp", "Password Upated Successfully!", "OK");
+				await DisplayAlert("RalriTorAttApp", "Update Password ! Error - Server Connection Error", "OK");
 			}
-			GlobalVariables.strRES = string.Empty;
 		}
 	}
 }
