@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
+using DalsaNor.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -58,6 +60,20 @@ namespace DalsaNor.Tests
             Assert.Equal("1002", Saved("notes1.txt"));
             Assert.Equal("pass1002", Saved("notes2.txt"));
             Assert.StartsWith("== //Dashboard", Phone.Start());
+        }
+
+        // The other login handler (no button calls it) with a field never typed into.
+        [Theory]
+        [InlineData(null, "Error: Please Enter User Name")]
+        [InlineData("1002", "Error: Please Enter Password")]
+        public void OtherLoginHandlerAsksForUntouchedField(string user, string alert)
+        {
+            StartSaved();
+            if (user != null)
+            {
+                Phone.Do("type 1 " + user);
+            }
+            Assert.Contains("!! ALERT " + alert, Phone.Do(() => ((LoginPage)Phone.Page).Button_Clicked(null, EventArgs.Empty)));
         }
 
         [Fact]

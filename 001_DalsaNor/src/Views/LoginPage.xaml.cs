@@ -174,13 +174,13 @@ namespace DalsaNor.Views
             try
             {
                 getdata();
-                if (string.IsNullOrWhiteSpace(Txt_UseName.Text.Trim()))
+                if (string.IsNullOrWhiteSpace(Txt_UseName.Text?.Trim()))
                 {
                     await DisplayAlert("Error", "Please Enter User Name", "Ok");
                     return;
                 }
 
-                if (string.IsNullOrEmpty(Txt_Password.Text.Trim()))
+                if (string.IsNullOrEmpty(Txt_Password.Text?.Trim()))
                 {
                     await DisplayAlert("Error", "Please Enter Password", "Ok");
                     return;
