@@ -62,6 +62,16 @@ namespace DalsaNor.Tests
             Assert.StartsWith("== //Dashboard", Phone.Start());
         }
 
+        [Fact]
+        public void LoginWithSpaceAfterPasswordSavesWhatItSentSoNextStartSignsIn()
+        {
+            StartSaved();
+            Phone.Do("type 1 1002");
+            Phone.Do(() => Phone.Page.FindByName<Entry>("Txt_Password").Text = "pass1002 ");
+            Assert.StartsWith("== //Dashboard", Phone.Do("tap 3"));
+            Assert.StartsWith("== //Dashboard", Phone.Start());
+        }
+
         // The other login handler (no button calls it) with a field never typed into.
         [Theory]
         [InlineData(null, "Error: Please Enter User Name")]

@@ -151,8 +151,8 @@ namespace DalsaNor.Views
                     GlobalVariables.UserPaycode = _DCUserMaster1[0].USMA_Paycode.Trim();
                     try
                     {
-                        File.WriteAllText(GlobalVariables.FileUser, Txt_UseName.Text);
-                        File.WriteAllText(GlobalVariables.FilePwd, Txt_Password.Text);
+                        File.WriteAllText(GlobalVariables.FileUser, Txt_UseName.Text.Trim());
+                        File.WriteAllText(GlobalVariables.FilePwd, Txt_Password.Text.Trim());
                     }
                     catch
                     {
