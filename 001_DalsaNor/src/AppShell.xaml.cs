@@ -124,9 +124,9 @@ namespace DalsaNor
                 var responseString = await response.Content.ReadAsStringAsync();
                 var data = JsonConvert.DeserializeObject<List<EmployeeMaster>>(responseString);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
             }
         }
     }

@@ -46,6 +46,7 @@ namespace DalsaNor.Views
             {
                 poploadingView.IsVisible = false;
                 await Shell.Current.GoToAsync("//LoginPage");
+                return;
             }
             if (File.Exists(GlobalVariables.FileUser))
             {
