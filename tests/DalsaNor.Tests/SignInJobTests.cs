@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
+using DalsaNor.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -57,6 +60,48 @@ namespace DalsaNor.Tests
             Assert.Equal("1002", Saved("notes1.txt"));
             Assert.Equal("pass1002", Saved("notes2.txt"));
             Assert.StartsWith("== //Dashboard", Phone.Start());
+        }
+
+        [Fact]
+        public void LoginWithSpaceAfterPasswordSavesWhatItSentSoNextStartSignsIn()
+        {
+            StartSaved();
+            Phone.Do("type 1 1002");
+            Phone.Do(() => Phone.Page.FindByName<Entry>("Txt_Password").Text = "pass1002 ");
+            Assert.StartsWith("== //Dashboard", Phone.Do("tap 3"));
+            Assert.StartsWith("== //Dashboard", Phone.Start());
+        }
+
+        // The other login handler (no button calls it) with a field never typed into.
+        [Theory]
+        [InlineData(null, "Error: Please Enter User Name")]
+        [InlineData("1002", "Error: Please Enter Password")]
+        public void OtherLoginHandlerAsksForUntouchedField(string user, string alert)
+        {
+            StartSaved();
+            if (user != null)
+            {
+                Phone.Do("type 1 " + user);
+            }
+            Assert.Contains("!! ALERT " + alert, Phone.Do(() => ((LoginPage)Phone.Page).Button_Clicked(null, EventArgs.Empty)));
+        }
+
+        [Fact]
+        public async Task SignInJobsTellWhenTheServiceCannotBeReached()
+        {
+            StartSaved("1002", "pass1002");
+            Phone.Do("go Change Password");
+            await Server.StopAsync();
+            Phone.Do("type 1 new1002");
+            Assert.Contains("!! ALERT RalriTorAttApp: Update Password ! Error - Server Connection Error", Phone.Do("tap 3"));
+            Phone.Do("ok");
+            Assert.Equal("pass1002", Saved("notes2.txt"));
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Phone.Do(() => ((AppShell)Shell.Current).getAutologin()));
+            Phone.Do("ok");
+
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Phone.Start());
+            Assert.StartsWith("== //LoginPage", Phone.Do("ok"));
+            Assert.Contains("!! ALERT Info: Server Connection Error.", Login("1002", "pass1002"));
         }
 
         [Theory]

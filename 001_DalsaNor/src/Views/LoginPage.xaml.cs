@@ -151,8 +151,8 @@ namespace DalsaNor.Views
                     GlobalVariables.UserPaycode = _DCUserMaster1[0].USMA_Paycode.Trim();
                     try
                     {
-                        File.WriteAllText(GlobalVariables.FileUser, Txt_UseName.Text);
-                        File.WriteAllText(GlobalVariables.FilePwd, Txt_Password.Text);
+                        File.WriteAllText(GlobalVariables.FileUser, Txt_UseName.Text.Trim());
+                        File.WriteAllText(GlobalVariables.FilePwd, Txt_Password.Text.Trim());
                     }
                     catch
                     {
@@ -163,12 +163,9 @@ namespace DalsaNor.Views
                 }
                 await DisplayAlert("Info", "Please enter Correct UserID And Password", "OK");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                if (ex.Message.Contains("Failed to connect"))
-                {
-                    await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
-                }
+                await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
             }
         }
 
@@ -177,13 +174,13 @@ namespace DalsaNor.Views
             try
             {
                 getdata();
-                if (string.IsNullOrWhiteSpace(Txt_UseName.Text.Trim()))
+                if (string.IsNullOrWhiteSpace(Txt_UseName.Text?.Trim()))
                 {
                     await DisplayAlert("Error", "Please Enter User Name", "Ok");
                     return;
                 }
 
-                if (string.IsNullOrEmpty(Txt_Password.Text.Trim()))
+                if (string.IsNullOrEmpty(Txt_Password.Text?.Trim()))
                 {
                     await DisplayAlert("Error", "Please Enter Password", "Ok");
                     return;

@@ -46,6 +46,7 @@ namespace DalsaNor.Views
             {
                 poploadingView.IsVisible = false;
                 await Shell.Current.GoToAsync("//LoginPage");
+                return;
             }
             if (File.Exists(GlobalVariables.FileUser))
             {
@@ -74,7 +75,8 @@ namespace DalsaNor.Views
                 }
                 catch (Exception)
                 {
-
+                    await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
+                    await Shell.Current.GoToAsync("//LoginPage");
                 }
 
             }
