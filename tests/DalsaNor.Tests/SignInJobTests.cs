@@ -101,7 +101,7 @@ namespace DalsaNor.Tests
 
             Assert.Contains("!! ALERT Info: Server Connection Error.", Phone.Start());
             Assert.StartsWith("== //LoginPage", Phone.Do("ok"));
-            Assert.Contains("!! ALERT Info: Server Connection Error.", Login("1002", "pass1002"));
+            Assert.Contains("!! ALERT Info: Connection refused", Login("1002", "pass1002"));
         }
 
         [Theory]

@@ -163,9 +163,16 @@ namespace DalsaNor.Views
                 }
                 await DisplayAlert("Info", "Please enter Correct UserID And Password", "OK");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
+                if (ex.Message.Contains("Failed to connect"))
+                {
+                    await DisplayAlert("Info", "Server Connection Error. \nPlease try after sometime.", "OK");
+                }
+                else
+                {
+                    await DisplayAlert("Info", ex.Message, "OK");
+                }
             }
         }
 
