@@ -56,7 +56,7 @@ namespace DalsaNor.Views
         }
         /// <summary>
         /// Returns false only when no "AttendID" is stored. A failed request or a bad response
-        /// still returns true.
+        /// is shown in an alert and still returns true.
         /// </summary>
         async Task<bool> GetAttendance()
         {
@@ -75,6 +75,8 @@ namespace DalsaNor.Views
                     string result = await response.Content.ReadAsStringAsync();
                     List<ClsAttendCalendar> lstAttenDay = new List<ClsAttendCalendar>();
                     lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
+                    // The labels of an earlier appearance go before the month is drawn again.
+                    AttCalenderGrid.Children.Clear();
                     // 1-based position in the returned list. Every read uses vDayOfMonth - 1 and
                     // is guarded by Count >= vDayOfMonth, so the list is never read past its end.
                     int vDayOfMonth = 1;
@@ -104,15 +106,15 @@ namespace DalsaNor.Views
                                         vDayOfMonth += 1;
                                     }
                                 }
-                                else if (colNo == 0)
+                                else if (colNo == 0 && lstAttenDay.Count >= vDayOfMonth)
                                 {
-                                    // Lays out a run of days using the weekday of the next record.
-                                    // DayOfWeek runs from Sunday = 0, so colMax is 1 to 7.
-                                    // Example: a Wednesday (3) gives colMax 4, so four consecutive
-                                    // days fill columns 1 to 4.
+                                    // Puts the next record under its weekday, counted from
+                                    // Sunday in column 1. DayOfWeek runs from Sunday = 0, so
+                                    // colMax is 1 to 7. Example: a Wednesday (3) gives colMax 4,
+                                    // so the day goes in column 4 and columns 1 to 3 stay empty.
                                     var day_of_week = lstAttenDay[vDayOfMonth - 1].Date.DayOfWeek;
                                     int colMax = (int)day_of_week + 1;
-                                    for (int colnewhead = 1; colnewhead <= colMax; colnewhead += 1)
+                                    for (int colnewhead = colMax; colnewhead <= colMax; colnewhead += 1)
                                     {
                                         if (lstAttenDay.Count >= vDayOfMonth)
                                         {
@@ -138,6 +140,7 @@ namespace DalsaNor.Views
                 }
                 catch (Exception x)
                 {
+                    await DisplayAlert("Info", "Not found  " + x.Message, "OK");
                 }
                 return true;
             }
@@ -165,11 +168,12 @@ namespace DalsaNor.Views
                     List<ClsAttendCalendar> lstAttenDay = new List<ClsAttendCalendar>();
                     lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
                     // Setting ItemsSource replaces the previous month's rows. If the request
-                    // throws, the old rows stay.
+                    // throws, the old rows stay and an alert says so.
                     SummaryList.ItemsSource = lstAttenDay;
                 }
                 catch (Exception x)
                 {
+                    await DisplayAlert("Info", "Not found  " + x.Message, "OK");
                 }
             }
         }
@@ -200,6 +204,7 @@ namespace DalsaNor.Views
                 }
                 catch (Exception x)
                 {
+                    await DisplayAlert("Info", "Not found  " + x.Message, "OK");
                 }
             }
         }

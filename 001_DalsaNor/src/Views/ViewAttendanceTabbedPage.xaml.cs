@@ -2,6 +2,7 @@ using DalsaNor.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -64,8 +65,8 @@ namespace DalsaNor.Views
 
         /// <summary>
         /// async void so it can be started from the constructor and event handlers without
-        /// awaiting; callers cannot observe completion or errors, and quick month changes can let
-        /// responses finish out of order.
+        /// awaiting; callers cannot observe completion or errors. With quick month changes a reply
+        /// for a month no longer shown is dropped, so it cannot draw under the newer month.
         /// </summary>
         public async void LoadmyCalender()
         {
@@ -79,9 +80,9 @@ namespace DalsaNor.Views
                     string monthname = MMtoMMM(Month);
                     // The date is built as "01/Mon/yyyy" and reformatted to dd-MMM-yyyy, e.g.
                     // March 2024 gives "01-Mar-2024"; this is the form the service receives in
-                    // DCRC_DateOFFICE. Parsing depends on the current culture reading English
-                    // month abbreviations.
-                    string firstdate = string.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/"+monthname+"/"+year));
+                    // DCRC_DateOFFICE. It is parsed and formatted in the invariant culture, so
+                    // the English month abbreviations hold on any device culture.
+                    string firstdate = string.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/"+monthname+"/"+year, CultureInfo.InvariantCulture));
 
                     var data = new Myclass()
                     {                        
@@ -93,13 +94,17 @@ namespace DalsaNor.Views
                     var client = new HttpClient();
                     var response = await client.PostAsync(GlobalVariables.ApiUrl + "/Calender", content);
                     string responses = await response.Content.ReadAsStringAsync();
+                    if (lblMonth.Date.Month != Month || lblMonth.Date.Year.ToString() != year)
+                    {
+                        return;
+                    }
                     GlobalVariables.str = response.ToString();
 
                     List<ClsAttCalender> cAC = JsonConvert.DeserializeObject<List<ClsAttCalender>>(responses);
 
                     // An empty list hides the calendar rather than drawing a grid of blank days; a
                     // null response body deserialises to null, and the resulting exception is
-                    // swallowed by the catch below.
+                    // shown by the catch below.
                     if (cAC.Count == 0)
                     {
                         AttCalenderGrid.IsVisible = false;
@@ -109,7 +114,7 @@ namespace DalsaNor.Views
                     {
                         AttCalenderGrid.IsVisible = true;
                         int totalDay = DayInMonth(Convert.ToInt32(Month.ToString("00")), Convert.ToInt32(year));
-                        string dt = Convert.ToDateTime(firstdate).DayOfWeek.ToString();
+                        string dt = Convert.ToDateTime(firstdate, CultureInfo.InvariantCulture).DayOfWeek.ToString();
                         int id = 0;
                         int WeekNum = Weeknum(dt);
                         int totalrow = 7;
@@ -121,7 +126,7 @@ namespace DalsaNor.Views
                     if (cAC.Count < totalDay)
                     {
                         totalDay = cAC.Count;
-                        WeekNum = Weeknum(Convert.ToDateTime(cAC[0].DCRC_DateOFFICE).DayOfWeek.ToString());
+                        WeekNum = Weeknum(Convert.ToDateTime(cAC[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
                     }
 
                     // Old cells are removed before drawing so moving between months does not stack
@@ -185,11 +190,11 @@ namespace DalsaNor.Views
                                     // WeekNum, so the first date lands under its weekday; for a
                                     // month starting on Wednesday (WeekNum 3) columns 0 and 1 stay
                                     // empty and the first button goes in column 2.
-                                    if (WeekNum <= (j + 1))
+                                    if (WeekNum <= (j + 1) && id < cAC.Count)
                                     {
                                         Button button1 = new Button
                                         {
-                                            Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE).Day.ToString(),
+                                            Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                             VerticalOptions = LayoutOptions.Center,
                                             HorizontalOptions = LayoutOptions.Center,
                                             TextColor = Color.Black,
@@ -247,15 +252,13 @@ namespace DalsaNor.Views
                             }
                             else
                             {
-                                // Later rows fill all seven columns without checking id against
-                                // cAC.Count, so once the month's days run out the next cAC[id]
-                                // read throws, and the empty catch below ends the drawing with the
-                                // remaining cells left blank.
-                                for (int j = 0; j < totalcol; j++)
+                                // Later rows fill all seven columns until the returned days run
+                                // out; the remaining cells stay blank.
+                                for (int j = 0; j < totalcol && id < cAC.Count; j++)
                                 {
                                     Button button = new Button
                                     {
-                                        Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE).Day.ToString(),
+                                        Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                         VerticalOptions = LayoutOptions.Center,
                                         HorizontalOptions = LayoutOptions.Center,
                                         TextColor = Color.Black,
@@ -315,8 +318,9 @@ namespace DalsaNor.Views
                 await Task.Delay(100);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
             }
         }
 
@@ -480,17 +484,18 @@ namespace DalsaNor.Views
 
 
         /// <summary>
-        /// Not wrapped in try/catch, so a failed request or parse raises from an async void method
-        /// rather than being swallowed like the calendar load.
+        /// A failed request or parse is shown in an alert, as the calendar load does.
         /// </summary>
         public async void fillAttSummary()
         {
+            try
+            {
                 string year = "";
                 string Month = "";
                 year = lblSummMonth.Date.Year.ToString();
                 Month = lblSummMonth.Date.Month.ToString("00");
                 string monthname = MMtoMMM(Convert.ToInt32(Month));
-                string firstdate = string.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + monthname + "/" + year));
+                string firstdate = string.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + monthname + "/" + year, CultureInfo.InvariantCulture));
 
                 var data = new Myclass()
                 {
@@ -502,40 +507,59 @@ namespace DalsaNor.Views
                 var client = new HttpClient();
                 var response = await client.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", content);
                 string responses = await response.Content.ReadAsStringAsync();
+                if (lblSummMonth.Date.Month.ToString("00") != Month || lblSummMonth.Date.Year.ToString() != year)
+                {
+                    return;
+                }
 
                 // A null or empty result clears the summary list.
                 List<ClsAttSummary> cAC = JsonConvert.DeserializeObject<List<ClsAttSummary>>(responses);
 
                 SummaryList.ItemsSource = cAC;
-
             }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
+            }
+        }
         /// <summary>
         /// Same request shape as the calendar and summary, keyed on the roster tab's own month;
-        /// like the summary, errors are not caught here.
+        /// like the summary, errors are shown in an alert.
         /// </summary>
         public async void GetEmployeerRoster()
         {
-            string year = "";
-            string Month = "";
-
-            year = lblDetMonth.Date.Year.ToString();
-            Month = lblDetMonth.Date.Month.ToString("00");
-            string monthname = MMtoMMM(Convert.ToInt32(Month));
-            string firstdate = string.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + monthname + "/" + year));
-
-            var data = new Myclass()
+            try
             {
-                DCRC_PayCode = GlobalVariables.UserPaycode,
-                DCRC_DateOFFICE = firstdate
-            };
+                string year = "";
+                string Month = "";
 
-            var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
-            var client = new HttpClient();
-            var response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployeerRoster", content);
-            string responses = await response.Content.ReadAsStringAsync();
+                year = lblDetMonth.Date.Year.ToString();
+                Month = lblDetMonth.Date.Month.ToString("00");
+                string monthname = MMtoMMM(Convert.ToInt32(Month));
+                string firstdate = string.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + monthname + "/" + year, CultureInfo.InvariantCulture));
 
-            List<ClsEmpRoster> cAC = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(responses);
-            AttDetailList.ItemsSource = cAC;
+                var data = new Myclass()
+                {
+                    DCRC_PayCode = GlobalVariables.UserPaycode,
+                    DCRC_DateOFFICE = firstdate
+                };
+
+                var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
+                var client = new HttpClient();
+                var response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployeerRoster", content);
+                string responses = await response.Content.ReadAsStringAsync();
+                if (lblDetMonth.Date.Month.ToString("00") != Month || lblDetMonth.Date.Year.ToString() != year)
+                {
+                    return;
+                }
+
+                List<ClsEmpRoster> cAC = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(responses);
+                AttDetailList.ItemsSource = cAC;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
+            }
         }
 
         private void btnPrevMon_Clicked(object sender, EventArgs e)
