@@ -2,6 +2,7 @@ using DalsaNor.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -36,9 +37,9 @@ namespace DalsaNor.Views
             AttCalenderGrid.ColumnDefinitions.Add(new ColumnDefinition());
 
             // Every loader reads the month back by parsing this text with Convert.ToDateTime, so
-            // the format has to stay parseable in the current culture. The text is the full month
-            // name, two spaces, then the four-digit year.
-            lblMonth.Text = String.Format("{0:MMMMMMM  yyyy}", DateTime.Now);
+            // it is formatted and parsed in the invariant culture, which reads it back on any
+            // device culture. The text is the full month name, two spaces, then the four-digit year.
+            lblMonth.Text = String.Format(CultureInfo.InvariantCulture, "{0:MMMMMMM  yyyy}", DateTime.Now);
             LoadmyCalender();
             fillAttSummary();
             GetEmployeerRoster();
@@ -48,8 +49,9 @@ namespace DalsaNor.Views
 
         /// <summary>
         /// Builds the month grid from the service's day list. Row 0 holds the day names and rows 1
-        /// to 6 hold the dates, in Monday-to-Sunday columns. Every exception ends up in the empty
-        /// catch, so a failure part way through leaves whatever cells were already added.
+        /// to 6 hold the dates, in Monday-to-Sunday columns. Every exception ends up in the catch,
+        /// which shows it in an alert; a failure part way through leaves whatever cells were
+        /// already added. A reply for a month no longer shown is dropped.
         /// </summary>
         public async void LoadmyCalender()
         {
@@ -58,13 +60,13 @@ namespace DalsaNor.Views
                 string year = "";
                 int Month = 0;
 
-                year = Convert.ToDateTime(lblMonth.Text).Year.ToString();
-                Month = Convert.ToDateTime(lblMonth.Text).Month;
+                year = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString();
+                Month = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month;
 
                 string MM = MMtoMMM(Month);
                 // The request date is always the first day of the shown month, sent in dd-MMM-yyyy
-                // form with a three-letter month name taken from MMtoMMM.
-                string firstdate = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year));
+                // form with a three-letter month name taken from MMtoMMM, in the invariant culture.
+                string firstdate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year, CultureInfo.InvariantCulture));
 
                 var RequestData = new Myclass()
                 {
@@ -77,22 +79,26 @@ namespace DalsaNor.Views
                 HttpClient hc = new HttpClient();
                 var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/Calender", stringContent);
                 string jsonString = await response.Content.ReadAsStringAsync();
+                if (Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month != Month || Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString() != year)
+                {
+                    return;
+                }
 
                 // This keeps the response's description text in a shared global for use elsewhere.
                 GlobalVariables.str = response.ToString();
                 List<ClsAttCalender> lstAttendance = new List<ClsAttCalender>();
                 lstAttendance = JsonConvert.DeserializeObject<List<ClsAttCalender>>(jsonString);
 
-                // An empty reply returns before the grid is cleared, so the cells from the
-                // previously shown month stay on screen.
+                // An empty reply clears the cells of the previously shown month and draws none.
                 if (lstAttendance.Count == 0)
                 {
+                    AttCalenderGrid.Children.Clear();
                     return;
                 }
 
                 // Month.ToString("00") parsed back to an int returns the same month number.
                 int dayofMonth = DayInMonth(Convert.ToInt32(Month.ToString("00")), Convert.ToInt32(year));
-                string WeekName = Convert.ToDateTime(firstdate).DayOfWeek.ToString();
+                string WeekName = Convert.ToDateTime(firstdate, CultureInfo.InvariantCulture).DayOfWeek.ToString();
                 // c1 is the index of the next entry in lstAttendance. It advances once for each
                 // date cell across rows 1 to 6.
                 int c1 = 0;
@@ -107,7 +113,7 @@ namespace DalsaNor.Views
                 if (lstAttendance.Count < dayofMonth)
                 {
                     dayofMonth = lstAttendance.Count;
-                    wNo = Weeknum(Convert.ToDateTime(lstAttendance[0].DCRC_DateOFFICE).DayOfWeek.ToString());
+                    wNo = Weeknum(Convert.ToDateTime(lstAttendance[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
                 }
                 // Clearing only removes the cells. The row and column definitions added in the
                 // constructor stay in place.
@@ -169,12 +175,12 @@ namespace DalsaNor.Views
                                 };
                                 AttCalenderGrid.Children.Add(label, c, r);
                             }
-                            else
+                            else if (c1 < lstAttendance.Count)
                             {
 
                                 //Date
                                 Button button = new Button {
-                                    Text = Convert.ToDateTime(lstAttendance[c1].DCRC_DateOFFICE).Day.ToString(),
+                                    Text = Convert.ToDateTime(lstAttendance[c1].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                     VerticalOptions = LayoutOptions.Center,
                                     HorizontalOptions = LayoutOptions.Center,
                                     TextColor=Color.Black,
@@ -233,14 +239,13 @@ namespace DalsaNor.Views
                     else
                     {
 
-                        // Rows 2 onward take one entry per column without checking c1 against the
-                        // list size. Once the entries run out, the indexer throws and the catch
-                        // stops the build, so the remaining cells stay empty.
-                        for (int c = 0; c < Col; c++)
+                        // Rows 2 onward take one entry per column until the entries run out; the
+                        // remaining cells stay empty.
+                        for (int c = 0; c < Col && c1 < lstAttendance.Count; c++)
                         {
                             var Btn = new Button
                             {
-                                Text = Convert.ToDateTime(lstAttendance[c1].DCRC_DateOFFICE).Day.ToString(),
+                                Text = Convert.ToDateTime(lstAttendance[c1].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                 VerticalOptions = LayoutOptions.Center,
                                 HorizontalOptions = LayoutOptions.Center,
                                 TextColor = Color.Black,
@@ -301,9 +306,9 @@ namespace DalsaNor.Views
                 await System.Threading.Tasks.Task.Delay(100);
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
             }
         }
 
@@ -490,9 +495,9 @@ namespace DalsaNor.Views
         /// </summary>
         private void btnPrevMon_Clicked(object sender, EventArgs e)
         {
-            lblMonth.Text = String.Format("{0:MMMMMMM  yyyy}", Convert.ToDateTime(lblMonth.Text).AddMonths(-1));
+            lblMonth.Text = String.Format(CultureInfo.InvariantCulture, "{0:MMMMMMM  yyyy}", Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).AddMonths(-1));
             // These loaders are async void calls that are not awaited. They run side by side, and
-            // each sets its own view when its response arrives.
+            // each sets its own view when its response arrives, unless the month moved on.
             LoadmyCalender();
             fillAttSummary();
         }
@@ -503,43 +508,54 @@ namespace DalsaNor.Views
         /// </summary>
         private void btnNextMon_Clicked(object sender, EventArgs e)
         {
-            lblMonth.Text = String.Format("{0:MMMMMMM  yyyy}", Convert.ToDateTime(lblMonth.Text).AddMonths(1));
+            lblMonth.Text = String.Format(CultureInfo.InvariantCulture, "{0:MMMMMMM  yyyy}", Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).AddMonths(1));
             LoadmyCalender();
             fillAttSummary();
         }
 
         /// <summary>
-        /// Fetches the month's summary counts and binds them to SummaryList. This method has no
-        /// catch, so a network or parse error is raised from the async void.
+        /// Fetches the month's summary counts and binds them to SummaryList. A network or parse
+        /// error is shown in an alert; a reply for a month no longer shown is dropped.
         /// </summary>
         public async void fillAttSummary()
         {
-            string year = "";
-            int Month = 0;
-
-            year = Convert.ToDateTime(lblMonth.Text).Year.ToString();
-            Month = Convert.ToDateTime(lblMonth.Text).Month;
-
-            string MM = MMtoMMM(Month);
-            string firstdate = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year));
-
-            var RequestData = new Myclass()
+            try
             {
-                DCRC_PayCode = GlobalVariables.UserPaycode,
-                DCRC_DateOFFICE = firstdate
-            };
+                string year = "";
+                int Month = 0;
 
-            var myContent = JsonConvert.SerializeObject(RequestData);
-            var stringContent = new StringContent(myContent, System.Text.Encoding.UTF8, "application/json");
-            HttpClient hc = new HttpClient();           
-            var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", stringContent);
-            string jsonString = await response.Content.ReadAsStringAsync();
-            List<ClsAttSummary> lstclsAttSummary = new List<ClsAttSummary>();
+                year = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString();
+                Month = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month;
 
-            // The list is bound as the service returned it. The XAML template binds each entry's
-            // counts by property name.
-            lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonString);
-            SummaryList.ItemsSource = lstclsAttSummary;
+                string MM = MMtoMMM(Month);
+                string firstdate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year, CultureInfo.InvariantCulture));
+
+                var RequestData = new Myclass()
+                {
+                    DCRC_PayCode = GlobalVariables.UserPaycode,
+                    DCRC_DateOFFICE = firstdate
+                };
+
+                var myContent = JsonConvert.SerializeObject(RequestData);
+                var stringContent = new StringContent(myContent, System.Text.Encoding.UTF8, "application/json");
+                HttpClient hc = new HttpClient();           
+                var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", stringContent);
+                string jsonString = await response.Content.ReadAsStringAsync();
+                if (Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month != Month || Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString() != year)
+                {
+                    return;
+                }
+                List<ClsAttSummary> lstclsAttSummary = new List<ClsAttSummary>();
+
+                // The list is bound as the service returned it. The XAML template binds each entry's
+                // counts by property name.
+                lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonString);
+                SummaryList.ItemsSource = lstclsAttSummary;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
+            }
         }
 
         private void DynamicBtn_Clicked(object sender, EventArgs e)
@@ -571,32 +587,39 @@ namespace DalsaNor.Views
         /// </summary>
         public async void GetEmployeerRoster()
         {
-            string year = "";
-            int Month = 0;
-
-            year = Convert.ToDateTime(lblMonth.Text).Year.ToString();
-            Month = Convert.ToDateTime(lblMonth.Text).Month;
-
-            string MM = MMtoMMM(Month);
-            string firstdate = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year));
-
-            var RequestData = new Myclass()
+            try
             {
-                DCRC_PayCode = GlobalVariables.UserPaycode,
-                DCRC_DateOFFICE = firstdate
-            };
+                string year = "";
+                int Month = 0;
 
-            var myContent = JsonConvert.SerializeObject(RequestData);
-            var stringContent = new StringContent(myContent, System.Text.Encoding.UTF8, "application/json");
-            HttpClient hc = new HttpClient();
-            var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/GetEmployeerRoster", stringContent);
-            string jsonString = await response.Content.ReadAsStringAsync();
-            List<ClsEmpRoster> lstclsAttSummary = new List<ClsEmpRoster>();
+                year = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString();
+                Month = Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month;
 
-            lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(jsonString);
-            // Each entry's date is shown through DateToStringConverter, as set in the page
-            // resources.
-            AttDetailList.ItemsSource = lstclsAttSummary;
+                string MM = MMtoMMM(Month);
+                string firstdate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + MM + "/" + year, CultureInfo.InvariantCulture));
+
+                var RequestData = new Myclass()
+                {
+                    DCRC_PayCode = GlobalVariables.UserPaycode,
+                    DCRC_DateOFFICE = firstdate
+                };
+
+                var myContent = JsonConvert.SerializeObject(RequestData);
+                var stringContent = new StringContent(myContent, System.Text.Encoding.UTF8, "application/json");
+                HttpClient hc = new HttpClient();
+                var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/GetEmployeerRoster", stringContent);
+                string jsonString = await response.Content.ReadAsStringAsync();
+                List<ClsEmpRoster> lstclsAttSummary = new List<ClsEmpRoster>();
+
+                lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(jsonString);
+                // Each entry's date is shown through DateToStringConverter, as set in the page
+                // resources.
+                AttDetailList.ItemsSource = lstclsAttSummary;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
+            }
         }
     }
 }
