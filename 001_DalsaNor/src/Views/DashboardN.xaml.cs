@@ -2,6 +2,7 @@ using DalsaNor.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -55,7 +56,7 @@ namespace DalsaNor.Views
 
         /// <summary>
         /// Builds the calendar grid from the /Calender response for the signed-in paycode. Any
-        /// exception ends the drawing silently, and cells already added stay in the grid.
+        /// exception ends the drawing with an alert, and cells already added stay in the grid.
         /// </summary>
         public async void LoadmyCalender()
         {
@@ -86,19 +87,19 @@ namespace DalsaNor.Views
                 strMonth = DateTime.Now.Month;
                 string mmm = MMtoMMM(strMonth);
 
-                // The date text is put together as "01/Mmm/yyyy" and parsed with the current
-                // culture's rules, then formatted back as dd-MMM-yyyy.
-                string FirstOfMonth = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + mmm + "/" + strYear));
-                string LastOfMonth = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth).AddMonths(1).AddDays(-1));
+                // The date text is put together as "01/Mmm/yyyy" and parsed with the invariant
+                // culture's rules, then formatted back as dd-MMM-yyyy, so any device culture reads it.
+                string FirstOfMonth = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + mmm + "/" + strYear, CultureInfo.InvariantCulture));
+                string LastOfMonth = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).AddMonths(1).AddDays(-1));
 
                 // Formatting the month with "00" and parsing it back leaves the number unchanged,
                 // so 3 stays 3.
                 int TotalDaysInMonth = DayInMonth(Convert.ToInt32((strMonth).ToString("00")), Convert.ToInt32(strYear));
-                string LastDate = String.Format("{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth).AddDays(TotalDaysInMonth - 1));
+                string LastDate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).AddDays(TotalDaysInMonth - 1));
 
-                string dow = Convert.ToDateTime(FirstOfMonth).DayOfWeek.ToString();
+                string dow = Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).DayOfWeek.ToString();
                 int weeknoMonth = 0;
-                DateTime FirstDate = Convert.ToDateTime(FirstOfMonth);
+                DateTime FirstDate = Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture);
 
 
                 // rownu is the column position of day 1 counted from Monday as 1. For example, a
@@ -107,16 +108,18 @@ namespace DalsaNor.Views
                 int rownu = Weeknum(dow);
                 int rownum = 7;
                 int cntRows = 7;
-                string Today = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy")).ToString();
+                string Today = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture).ToString();
 
                 // When the service returns fewer records than the month has days, the start column
                 // comes from the first record's own date rather than the first of the month.
                 if (calenderList.Count < TotalDaysInMonth)
                 {
                     TotalDaysInMonth = calenderList.Count;
-                    rownu = Weeknum(Convert.ToDateTime(calenderList[0].DCRC_DateOFFICE).DayOfWeek.ToString());
+                    rownu = Weeknum(Convert.ToDateTime(calenderList[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
                 }
 
+                // A reload draws the month afresh instead of stacking it on the cells already shown.
+                AttCalenderGrid.Children.Clear();
                 this.calenderDaysList = new List<CalenderDay>();
 
 
@@ -198,12 +201,12 @@ namespace DalsaNor.Views
                                 AttCalenderGrid.Children.Add(lblEmpty, cnt, i);
                             }
 
-                            else
+                            else if (weeknoMonth < calenderList.Count)
                             {
                                 Button btn = new Button();
                                 // weeknoMonth walks the records in order and moves on only when a
                                 // day button is drawn. Blank cells therefore use up no record.
-                                DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE);
+                                DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
                                 btn.Text = today.Day.ToString();
 
                                 btn.VerticalOptions = LayoutOptions.Center;
@@ -267,12 +270,12 @@ namespace DalsaNor.Views
                     }
                     else if (i > 1)
                     {
-                        // Later weeks always draw all seven columns, each taking the next record
-                        // in order.
-                        for (int cnt = 0; cnt < cntRows; cnt++)
+                        // Later weeks draw all seven columns, each taking the next record in
+                        // order, until the records run out.
+                        for (int cnt = 0; cnt < cntRows && weeknoMonth < calenderList.Count; cnt++)
                         {
                             Button btn = new Button();
-                            DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE);
+                            DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
                             btn.Text = today.Day.ToString();
 
                             btn.VerticalOptions = LayoutOptions.Center;
@@ -334,9 +337,9 @@ namespace DalsaNor.Views
                await Task.Delay(100);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
             }
         }
 
@@ -495,8 +498,7 @@ namespace DalsaNor.Views
         }
 
         /// <summary>
-        /// Runs the same load again for the current month. The grid is not cleared first, so the
-        /// new cells are added alongside the existing ones.
+        /// Runs the same load again for the current month; the load clears the grid before drawing.
         /// </summary>
         private void btnNextMon_Clicked(object sender, EventArgs e)
         {
@@ -512,20 +514,27 @@ namespace DalsaNor.Views
         /// </summary>
         public async void fillAttSummary()
         {
-            var myclass = new DalsaNor.Models.Myclass
+            try
             {
-                DCRC_PayCode = GlobalVariables.UserPaycode
-            };
+                var myclass = new DalsaNor.Models.Myclass
+                {
+                    DCRC_PayCode = GlobalVariables.UserPaycode
+                };
 
-            var content = new StringContent(JsonConvert.SerializeObject(myclass), Encoding.UTF8, "application/json");
-            var client = new HttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(myclass), Encoding.UTF8, "application/json");
+                var client = new HttpClient();
             
-            HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", content);
-            var jsonRes = await response.Content.ReadAsStringAsync();
-            List<ClsAttSummary> AttendanceSummaryList = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonRes);
+                HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", content);
+                var jsonRes = await response.Content.ReadAsStringAsync();
+                List<ClsAttSummary> AttendanceSummaryList = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonRes);
 
-            // Every item in the list becomes one summary block in the view.
-            SummaryList.ItemsSource = AttendanceSummaryList;            
+                // Every item in the list becomes one summary block in the view.
+                SummaryList.ItemsSource = AttendanceSummaryList;            
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Info", "Not found  " + ex.Message, "OK");
+            }
         }
     }
 }
