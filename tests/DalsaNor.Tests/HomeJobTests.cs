@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -8,6 +9,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using DalsaNor.Models;
 using DalsaNor.Views;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using StandIn;
 using Xamarin.Forms;
@@ -87,6 +93,101 @@ namespace DalsaNor.Tests
             Assert.Equal(days.Select(d => d.ToString()), buttons.Where(b => b != "<" && b != ">"));
             var s = Reply<ClsAttSummary>("SammaryDetails", new Myclass { DCRC_PayCode = "1002" }).Single();
             Assert.Contains("] Present : | " + s.DCRC_PersentValue + " | Absent : | " + s.DCRC_AbsentValue + " | ", screen);
+        }
+
+        // The day buttons a calendar screen shows, without its month arrows.
+        static IEnumerable<string> DayButtons(string screen) => screen.Split('\n').Where(l => l.Contains("] Button: "))
+            .Select(l => l.Split("Button: ")[1].Split("  [")[0]).Where(b => b != "<" && b != ">");
+
+        // Answers each alert a command raises; returns every screen shown on the way.
+        string WithAlerts(string command)
+        {
+            var screens = Phone.Do(command);
+            while (Phone.Screen.Contains("!! ALERT"))
+            {
+                screens += Phone.Do("ok");
+            }
+            return screens;
+        }
+
+        [Theory]
+        [InlineData("ViewAttendance")]
+        [InlineData("AttendancePage")]
+        [InlineData("DashboardN")]
+        public async Task CalendarScreensTellWhenTheServiceCannotBeReached(string page)
+        {
+            StartSaved("1002", "pass1002");
+            await Server.StopAsync();
+            var screens = WithAlerts("go " + page);
+            Assert.Contains("!! ALERT Info: Not found  ", screens);
+            Assert.DoesNotContain("!! The app failed", screens);
+        }
+
+        [Theory]
+        [InlineData("ViewAttendance")]
+        [InlineData("AttendancePage")]
+        [InlineData("DashboardN")]
+        public void CalendarScreensPutTheFirstUnderItsWeekdayOnAThaiPhone(string page)
+        {
+            StartSaved("1002", "pass1002");
+            var culture = CultureInfo.CurrentCulture;
+            // Thai phones count years in the Buddhist era.
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            string screen;
+            try
+            {
+                screen = Phone.Do("go " + page);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.DoesNotContain("!!", screen);
+            Assert.Equal(Enumerable.Range(1, DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month)).Select(d => d.ToString()), DayButtons(screen));
+            var first = Phone.Page.FindByName<Grid>("AttCalenderGrid").Children.OfType<Button>().Single(b => b.Text == "1");
+            Assert.Equal(((int)new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).DayOfWeek + 6) % 7, Grid.GetColumn(first));
+        }
+
+        [Fact]
+        public void AttendancePageShowsNoDaysForAMonthTheServiceHasNone()
+        {
+            StartSaved("1002", "pass1002");
+            Assert.NotEmpty(DayButtons(Phone.Do("go AttendancePage")));
+            // A paycode the service has no employee for: it answers every month with an empty list.
+            Phone.Do(() => GlobalVariables.UserPaycode = "1099");
+            var screen = Phone.Do("tap 2");
+            Assert.Contains("\n" + string.Format("{0:MMMMMMM  yyyy}", DateTime.Now.AddMonths(1)) + "\n", screen);
+            Assert.Empty(DayButtons(screen));
+        }
+
+        [Fact]
+        public void AttendIdCalendarPutsTheFirstUnderItsWeekday()
+        {
+            StartSaved("1002", "pass1002");
+            Phone.Do("go ViewAttendance");
+            Phone.Do("go Dashboard");
+            // The calendar of a stored AttendID: April 2026, whose 1st is a Wednesday.
+            var reply = JsonConvert.SerializeObject(Enumerable.Range(1, 30).Select(d => new ClsAttendCalendar { DayOfMonth = d, Date = new DateTime(2026, 4, d) }));
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            builder.Logging.ClearProviders();
+            var service = builder.Build();
+            service.MapGet("/GetAttendCalendar/GetAttendDetails/{id}/{month}", () => Results.Content(reply, "application/json"));
+            service.Start();
+            Phone.Do(() =>
+            {
+                GlobalVariables.ApiUrl = service.Urls.First();
+                Application.Current.Properties["AttendID"] = "1002";
+            });
+            Phone.Do("go ViewAttendance");
+            service.StopAsync().Wait();
+            // Where a day's label is, "row,column": the weeks start at row 2, Sunday in column 1.
+            string Cell(int day)
+            {
+                var label = Phone.Page.FindByName<Grid>("AttCalenderGrid").Children.OfType<Label>().Single(l => (l.BindingContext as ClsAttendCalendar)?.DayOfMonth == day);
+                return Grid.GetRow(label) + "," + Grid.GetColumn(label);
+            }
+            Assert.Equal(new[] { "2,4", "2,7", "3,1", "6,5" }, new[] { 1, 4, 5, 30 }.Select(Cell));
         }
 
         [Fact]
