@@ -156,7 +156,7 @@ namespace DalsaNor.Tests
             // A paycode the service has no employee for: it answers every month with an empty list.
             Phone.Do(() => GlobalVariables.UserPaycode = "1099");
             var screen = Phone.Do("tap 2");
-            Assert.Contains("\n" + string.Format("{0:MMMMMMM  yyyy}", DateTime.Now.AddMonths(1)) + "\n", screen);
+            Assert.Contains("\n" + string.Format(CultureInfo.InvariantCulture, "{0:MMMMMMM  yyyy}", DateTime.Now.AddMonths(1)) + "\n", screen);
             Assert.Empty(DayButtons(screen));
         }
 
