@@ -57,6 +57,7 @@ namespace DalsaNor.Views
         {
             try
             {
+                string shown = lblMonth.Text;
                 string year = "";
                 int Month = 0;
 
@@ -79,7 +80,7 @@ namespace DalsaNor.Views
                 HttpClient hc = new HttpClient();
                 var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/Calender", stringContent);
                 string jsonString = await response.Content.ReadAsStringAsync();
-                if (Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month != Month || Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString() != year)
+                if (lblMonth.Text != shown)
                 {
                     return;
                 }
@@ -521,6 +522,7 @@ namespace DalsaNor.Views
         {
             try
             {
+                string shown = lblMonth.Text;
                 string year = "";
                 int Month = 0;
 
@@ -541,7 +543,7 @@ namespace DalsaNor.Views
                 HttpClient hc = new HttpClient();           
                 var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/SammaryDetails", stringContent);
                 string jsonString = await response.Content.ReadAsStringAsync();
-                if (Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Month != Month || Convert.ToDateTime(lblMonth.Text, CultureInfo.InvariantCulture).Year.ToString() != year)
+                if (lblMonth.Text != shown)
                 {
                     return;
                 }
