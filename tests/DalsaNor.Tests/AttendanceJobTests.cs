@@ -4,11 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DalsaNor.Models;
 using DalsaNor.Views;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using StandIn;
 using Xamarin.Forms;
@@ -111,12 +106,7 @@ namespace DalsaNor.Tests
             var statuses = new[] { " P ", "POW", "POH", "A", "MIS", "WO", "STR", "OD", "H_OD", "H_CL", "HLD", "CL", "" };
             var reply = JsonConvert.SerializeObject(statuses.Select((s, i) => new ClsAttCalender { DCRC_DateOFFICE = "2026-12-" + (10 + i), DCRC_STATUS = s }));
             // A service that answers fewer days than the month has (the server stand-in always answers the whole month).
-            var builder = WebApplication.CreateBuilder();
-            builder.WebHost.UseUrls("http://127.0.0.1:0");
-            builder.Logging.ClearProviders();
-            var service = builder.Build();
-            service.MapPost("/Calender", () => Results.Content(reply, "application/json"));
-            service.Start();
+            var service = Service(("/Calender", reply));
             var screen = Phone.Do(() =>
             {
                 GlobalVariables.ApiUrl = service.Urls.First();
@@ -181,21 +171,6 @@ namespace DalsaNor.Tests
             }
             Assert.Contains("!! ALERT RalriTorAttApp: Punches Not Post ! Error - Employee not found  [ok: OK]", Phone.Do("tap 5"));
             Assert.EndsWith(end, Phone.Do("ok"));
-        }
-
-        // A service of the test's own that answers each route with the given body.
-        static WebApplication Service(params (string route, string body)[] routes)
-        {
-            var builder = WebApplication.CreateBuilder();
-            builder.WebHost.UseUrls("http://127.0.0.1:0");
-            builder.Logging.ClearProviders();
-            var service = builder.Build();
-            foreach (var (route, body) in routes)
-            {
-                service.MapMethods(route, new[] { "GET", "POST" }, () => Results.Content(body, "application/json"));
-            }
-            service.Start();
-            return service;
         }
 
         [Theory]

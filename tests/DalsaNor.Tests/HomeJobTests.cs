@@ -9,11 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DalsaNor.Models;
 using DalsaNor.Views;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using StandIn;
 using Xamarin.Forms;
@@ -168,12 +163,7 @@ namespace DalsaNor.Tests
             Phone.Do("go Dashboard");
             // The calendar of a stored AttendID: April 2026, whose 1st is a Wednesday.
             var reply = JsonConvert.SerializeObject(Enumerable.Range(1, 30).Select(d => new ClsAttendCalendar { DayOfMonth = d, Date = new DateTime(2026, 4, d) }));
-            var builder = WebApplication.CreateBuilder();
-            builder.WebHost.UseUrls("http://127.0.0.1:0");
-            builder.Logging.ClearProviders();
-            var service = builder.Build();
-            service.MapGet("/GetAttendCalendar/GetAttendDetails/{id}/{month}", () => Results.Content(reply, "application/json"));
-            service.Start();
+            var service = Service(("/GetAttendCalendar/GetAttendDetails/{id}/{month}", reply));
             Phone.Do(() =>
             {
                 GlobalVariables.ApiUrl = service.Urls.First();

@@ -3,6 +3,10 @@ using System.IO;
 using System.Linq;
 using DalsaNor.Server;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using StandIn;
 
 namespace DalsaNor.Tests
@@ -37,6 +41,21 @@ namespace DalsaNor.Tests
                 File.WriteAllText(Path.Combine(Data, "notes2.txt"), password);
             }
             return Phone.Start();
+        }
+
+        // A service of the test's own that answers each route with the given body.
+        protected static WebApplication Service(params (string route, string body)[] routes)
+        {
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            builder.Logging.ClearProviders();
+            var service = builder.Build();
+            foreach (var (route, body) in routes)
+            {
+                service.MapMethods(route, new[] { "GET", "POST" }, () => Results.Content(body, "application/json"));
+            }
+            service.Start();
+            return service;
         }
 
         public void Dispose()
