@@ -4,7 +4,7 @@ namespace DalsaNor.Views
 {
 	public partial class ViewAttendanceTabbedPage
 	{
-		private sealed partial class ch
+		private sealed partial class AttendanceDetailTemplate
 		{
 			/// <summary>
 			/// The elements whose resources hold the row's converters, nearest first.

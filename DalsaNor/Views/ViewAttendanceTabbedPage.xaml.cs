@@ -41,7 +41,7 @@ namespace DalsaNor.Views
             lblSummMonth.Date = DateTime.Now;
             lblDetMonth.Date = DateTime.Now;
             LoadSummaryTemplate();
-            AttDetailList.ItemTemplate = new DataTemplate(() => new ch { parentValues = new object[] { Children[2] } }.LoadDataTemplate());
+            AttDetailList.ItemTemplate = new DataTemplate(() => new AttendanceDetailTemplate { parentValues = new object[] { Children[2] } }.LoadDataTemplate());
             // The three loads start without being awaited, so they run concurrently and fill their
             // tabs as each response arrives.
             LoadmyCalender();
