@@ -25,7 +25,7 @@ namespace DalsaNor.Views
         {
             InitializeComponent();
             // The grid gets seven rows and seven columns. Row 0 holds the weekday headers, and
-            // rows 1 to 6 hold up to six weeks. These counts must match rownum and cntRows in
+            // rows 1 to 6 hold up to six weeks. These counts must match rownum and columnCount in
             // LoadmyCalender.
             AttCalenderGrid.RowDefinitions.Add(new RowDefinition { });
             AttCalenderGrid.RowDefinitions.Add(new RowDefinition { });
@@ -98,16 +98,16 @@ namespace DalsaNor.Views
                 string LastDate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).AddDays(TotalDaysInMonth - 1));
 
                 string dow = Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).DayOfWeek.ToString();
-                int weeknoMonth = 0;
+                int recordIndex = 0;
                 DateTime FirstDate = Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture);
 
 
-                // rownu is the column position of day 1 counted from Monday as 1. For example, a
+                // startColumn is the column position of day 1 counted from Monday as 1. For example, a
                 // month starting on Wednesday gives 3, so columns 0 and 1 of the first week are
                 // left blank and day 1 lands in column 2.
-                int rownu = Weeknum(dow);
+                int startColumn = Weeknum(dow);
                 int rownum = 7;
-                int cntRows = 7;
+                int columnCount = 7;
                 string Today = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture).ToString();
 
                 // When the service returns fewer records than the month has days, the start column
@@ -115,7 +115,7 @@ namespace DalsaNor.Views
                 if (calenderList.Count < TotalDaysInMonth)
                 {
                     TotalDaysInMonth = calenderList.Count;
-                    rownu = Weeknum(Convert.ToDateTime(calenderList[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
+                    startColumn = Weeknum(Convert.ToDateTime(calenderList[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
                 }
 
                 // A reload draws the month afresh instead of stacking it on the cells already shown.
@@ -129,7 +129,7 @@ namespace DalsaNor.Views
                 {
                     if (i == 0)
                     {
-                        for (int cnt = 0; cnt < cntRows; cnt++)
+                        for (int cnt = 0; cnt < columnCount; cnt++)
                         {
                             switch (cnt)
                             {
@@ -183,12 +183,12 @@ namespace DalsaNor.Views
                     }
                     else if (i == 1)
                     {
-                        for (int cnt = 0; cnt < cntRows; cnt++)
+                        for (int cnt = 0; cnt < columnCount; cnt++)
                         {
                             // A cell stays blank while its column comes before the start column.
-                            // For example, with rownu 3, cnt 0 and 1 are blank because 3 > 1 and 3
+                            // For example, with startColumn 3, cnt 0 and 1 are blank because 3 > 1 and 3
                             // > 2.
-                            if (rownu > cnt + 1)
+                            if (startColumn > cnt + 1)
                             {
                                 Label lblEmpty = new Label
                                 {
@@ -201,13 +201,13 @@ namespace DalsaNor.Views
                                 AttCalenderGrid.Children.Add(lblEmpty, cnt, i);
                             }
 
-                            else if (weeknoMonth < calenderList.Count)
+                            else if (recordIndex < calenderList.Count)
                             {
                                 Button btn = new Button();
-                                // weeknoMonth walks the records in order and moves on only when a
+                                // recordIndex walks the records in order and moves on only when a
                                 // day button is drawn. Blank cells therefore use up no record.
-                                DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
-                                btn.Text = today.Day.ToString();
+                                DateTime recordDate = Convert.ToDateTime(calenderList[recordIndex].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
+                                btn.Text = recordDate.Day.ToString();
 
                                 btn.VerticalOptions = LayoutOptions.Center;
                                 btn.HorizontalOptions = LayoutOptions.Center;
@@ -218,41 +218,41 @@ namespace DalsaNor.Views
                                 // wins. The exact "H_OD" test has to stay ahead of the
                                 // Contains("H_") test, or "H_OD" days would show grey instead of
                                 // light blue.
-                                if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "MIS")
+                                if (calenderList[recordIndex].DCRC_STATUS.Trim() == "MIS")
                                 {
                                     btn.BackgroundColor = Color.LightGreen;
                                 }
 
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "A")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "A")
                                 {
                                     btn.BackgroundColor = Color.Red;
                                 }
 
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "P" || calenderList[weeknoMonth].DCRC_STATUS.Trim() == "POW" || calenderList[weeknoMonth].DCRC_STATUS.Trim() == "POH")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "P" || calenderList[recordIndex].DCRC_STATUS.Trim() == "POW" || calenderList[recordIndex].DCRC_STATUS.Trim() == "POH")
                                 {
                                     btn.BackgroundColor = Color.DarkGreen;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "WO")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "WO")
                                 {
                                     btn.BackgroundColor = Color.LightBlue;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "STR")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "STR")
                                 {
                                     btn.BackgroundColor = Color.OrangeRed;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "OD")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "OD")
                                 {
                                     btn.BackgroundColor = Color.LightBlue;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "H_OD")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "H_OD")
                                 {
                                     btn.BackgroundColor = Color.LightBlue;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "HLD")
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "HLD")
                                 {
                                     btn.BackgroundColor = Color.Green;
                                 }
-                                else if (calenderList[weeknoMonth].DCRC_STATUS.Trim().Contains("H_"))
+                                else if (calenderList[recordIndex].DCRC_STATUS.Trim().Contains("H_"))
                                 {
                                     btn.BackgroundColor = Color.Gray;
                                 }
@@ -264,7 +264,7 @@ namespace DalsaNor.Views
                                 }
 
                                 AttCalenderGrid.Children.Add(btn, cnt, i);
-                                weeknoMonth++;
+                                recordIndex++;
                             }
                         }
                     }
@@ -272,52 +272,52 @@ namespace DalsaNor.Views
                     {
                         // Later weeks draw all seven columns, each taking the next record in
                         // order, until the records run out.
-                        for (int cnt = 0; cnt < cntRows && weeknoMonth < calenderList.Count; cnt++)
+                        for (int cnt = 0; cnt < columnCount && recordIndex < calenderList.Count; cnt++)
                         {
                             Button btn = new Button();
-                            DateTime today = Convert.ToDateTime(calenderList[weeknoMonth].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
-                            btn.Text = today.Day.ToString();
+                            DateTime recordDate = Convert.ToDateTime(calenderList[recordIndex].DCRC_DateOFFICE, CultureInfo.InvariantCulture);
+                            btn.Text = recordDate.Day.ToString();
 
                             btn.VerticalOptions = LayoutOptions.Center;
                             btn.HorizontalOptions = LayoutOptions.Center;
                             btn.TextColor = Color.Black;
                             btn.CornerRadius = 40;
 
-                            if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "MIS")
+                            if (calenderList[recordIndex].DCRC_STATUS.Trim() == "MIS")
                             {
                                 btn.BackgroundColor = Color.LightGreen;
                             }
 
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "A")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "A")
                             {
                                 btn.BackgroundColor = Color.Red;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "P" || calenderList[weeknoMonth].DCRC_STATUS.Trim() == "POW" || calenderList[weeknoMonth].DCRC_STATUS.Trim() == "POH")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "P" || calenderList[recordIndex].DCRC_STATUS.Trim() == "POW" || calenderList[recordIndex].DCRC_STATUS.Trim() == "POH")
                             {
                                 btn.BackgroundColor = Color.DarkGreen;
 
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "WO")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "WO")
                             {
                                 btn.BackgroundColor = Color.LightBlue;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "STR")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "STR")
                             {
                                 btn.BackgroundColor = Color.OrangeRed;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "OD")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "OD")
                             {
                                 btn.BackgroundColor = Color.LightBlue;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "H_OD")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "H_OD")
                             {
                                 btn.BackgroundColor = Color.LightBlue;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim() == "HLD")
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim() == "HLD")
                             {
                                 btn.BackgroundColor = Color.Green;
                             }
-                            else if (calenderList[weeknoMonth].DCRC_STATUS.Trim().Contains("H_"))
+                            else if (calenderList[recordIndex].DCRC_STATUS.Trim().Contains("H_"))
                             {
                                 btn.BackgroundColor = Color.Gray;
                             }
@@ -328,7 +328,7 @@ namespace DalsaNor.Views
                             }
 
                             AttCalenderGrid.Children.Add(btn, cnt, i);
-                            weeknoMonth++;
+                            recordIndex++;
                         }
 
                     }

@@ -100,12 +100,12 @@ namespace DalsaNor.Views
                     }
                     GlobalVariables.str = response.ToString();
 
-                    List<ClsAttCalender> cAC = JsonConvert.DeserializeObject<List<ClsAttCalender>>(responses);
+                    List<ClsAttCalender> calendarDays = JsonConvert.DeserializeObject<List<ClsAttCalender>>(responses);
 
                     // An empty list hides the calendar rather than drawing a grid of blank days; a
                     // null response body deserialises to null, and the resulting exception is
                     // shown by the catch below.
-                    if (cAC.Count == 0)
+                    if (calendarDays.Count == 0)
                     {
                         AttCalenderGrid.IsVisible = false;
                         return;
@@ -123,10 +123,10 @@ namespace DalsaNor.Views
                     // When the service returns fewer entries than the month has days, the grid
                     // shows only what was returned and aligns the first cell to the weekday of the
                     // first returned date instead of the first of the month.
-                    if (cAC.Count < totalDay)
+                    if (calendarDays.Count < totalDay)
                     {
-                        totalDay = cAC.Count;
-                        WeekNum = Weeknum(Convert.ToDateTime(cAC[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
+                        totalDay = calendarDays.Count;
+                        WeekNum = Weeknum(Convert.ToDateTime(calendarDays[0].DCRC_DateOFFICE, CultureInfo.InvariantCulture).DayOfWeek.ToString());
                     }
 
                     // Old cells are removed before drawing so moving between months does not stack
@@ -190,11 +190,11 @@ namespace DalsaNor.Views
                                     // WeekNum, so the first date lands under its weekday; for a
                                     // month starting on Wednesday (WeekNum 3) columns 0 and 1 stay
                                     // empty and the first button goes in column 2.
-                                    if (WeekNum <= (j + 1) && id < cAC.Count)
+                                    if (WeekNum <= (j + 1) && id < calendarDays.Count)
                                     {
                                         Button button1 = new Button
                                         {
-                                            Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
+                                            Text = Convert.ToDateTime(calendarDays[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                             VerticalOptions = LayoutOptions.Center,
                                             HorizontalOptions = LayoutOptions.Center,
                                             TextColor = Color.Black,
@@ -204,39 +204,39 @@ namespace DalsaNor.Views
                                         // may arrive with padding; exact codes are tested before
                                         // the "H_" substring test, so "H_OD" stays light blue and
                                         // only other codes containing "H_" turn gray.
-                                        if (cAC[id].DCRC_STATUS.Trim() == "MIS")
+                                        if (calendarDays[id].DCRC_STATUS.Trim() == "MIS")
                                         {
                                             button1.BackgroundColor = Color.LightGreen;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "A")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "A")
                                         {
                                             button1.BackgroundColor = Color.Red;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "P" || cAC[id].DCRC_STATUS.Trim() == "POW" || cAC[id].DCRC_STATUS.Trim() == "POH")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "P" || calendarDays[id].DCRC_STATUS.Trim() == "POW" || calendarDays[id].DCRC_STATUS.Trim() == "POH")
                                         {
                                             button1.BackgroundColor = Color.DarkGreen;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "WO")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "WO")
                                         {
                                             button1.BackgroundColor = Color.LightBlue;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "STR")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "STR")
                                         {
                                             button1.BackgroundColor = Color.OrangeRed;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "OD")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "OD")
                                         {
                                             button1.BackgroundColor = Color.LightBlue;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "H_OD")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "H_OD")
                                         {
                                             button1.BackgroundColor = Color.LightBlue;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim() == "HLD")
+                                        else if (calendarDays[id].DCRC_STATUS.Trim() == "HLD")
                                         {
                                             button1.BackgroundColor = Color.Green;
                                         }
-                                        else if (cAC[id].DCRC_STATUS.Trim().Contains("H_"))
+                                        else if (calendarDays[id].DCRC_STATUS.Trim().Contains("H_"))
                                         {
                                             button1.BackgroundColor = Color.Gray;
                                         }
@@ -254,11 +254,11 @@ namespace DalsaNor.Views
                             {
                                 // Later rows fill all seven columns until the returned days run
                                 // out; the remaining cells stay blank.
-                                for (int j = 0; j < totalcol && id < cAC.Count; j++)
+                                for (int j = 0; j < totalcol && id < calendarDays.Count; j++)
                                 {
                                     Button button = new Button
                                     {
-                                        Text = Convert.ToDateTime(cAC[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
+                                        Text = Convert.ToDateTime(calendarDays[id].DCRC_DateOFFICE, CultureInfo.InvariantCulture).Day.ToString(),
                                         VerticalOptions = LayoutOptions.Center,
                                         HorizontalOptions = LayoutOptions.Center,
                                         TextColor = Color.Black,
@@ -267,39 +267,39 @@ namespace DalsaNor.Views
 
                                     // Same colour mapping as in the first-week row; a change to
                                     // one must be made to both to keep the calendar consistent.
-                                    if (cAC[id].DCRC_STATUS.Trim() == "MIS")
+                                    if (calendarDays[id].DCRC_STATUS.Trim() == "MIS")
                                     {
                                         button.BackgroundColor = Color.LightGreen;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "A")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "A")
                                     {
                                         button.BackgroundColor = Color.Red;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "P" || cAC[id].DCRC_STATUS.Trim() == "POW" || cAC[id].DCRC_STATUS.Trim() == "POH")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "P" || calendarDays[id].DCRC_STATUS.Trim() == "POW" || calendarDays[id].DCRC_STATUS.Trim() == "POH")
                                     {
                                         button.BackgroundColor = Color.DarkGreen;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "WO")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "WO")
                                     {
                                         button.BackgroundColor = Color.LightBlue;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "STR")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "STR")
                                     {
                                         button.BackgroundColor = Color.OrangeRed;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "OD")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "OD")
                                     {
                                         button.BackgroundColor = Color.LightBlue;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "H_OD")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "H_OD")
                                     {
                                         button.BackgroundColor = Color.LightBlue;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim() == "HLD")
+                                    else if (calendarDays[id].DCRC_STATUS.Trim() == "HLD")
                                     {
                                         button.BackgroundColor = Color.Green;
                                     }
-                                    else if (cAC[id].DCRC_STATUS.Trim().Contains("H_"))
+                                    else if (calendarDays[id].DCRC_STATUS.Trim().Contains("H_"))
                                     {
                                         button.BackgroundColor = Color.Gray;
                                     }
@@ -513,9 +513,9 @@ namespace DalsaNor.Views
                 }
 
                 // A null or empty result clears the summary list.
-                List<ClsAttSummary> cAC = JsonConvert.DeserializeObject<List<ClsAttSummary>>(responses);
+                List<ClsAttSummary> summaryRows = JsonConvert.DeserializeObject<List<ClsAttSummary>>(responses);
 
-                SummaryList.ItemsSource = cAC;
+                SummaryList.ItemsSource = summaryRows;
             }
             catch (Exception ex)
             {
@@ -553,8 +553,8 @@ namespace DalsaNor.Views
                     return;
                 }
 
-                List<ClsEmpRoster> cAC = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(responses);
-                AttDetailList.ItemsSource = cAC;
+                List<ClsEmpRoster> rosterRows = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(responses);
+                AttDetailList.ItemsSource = rosterRows;
             }
             catch (Exception ex)
             {
