@@ -76,9 +76,7 @@ namespace DalsaNor.Views
                 string val = await response.Content.ReadAsStringAsync();
 
                 GlobalVariables.str = response.ToString();
-                string r = val;
-
-                List<EmpLocation> jsonDataCollection = JsonConvert.DeserializeObject<List<EmpLocation>>(r);
+                List<EmpLocation> jsonDataCollection = JsonConvert.DeserializeObject<List<EmpLocation>>(val);
 
                 if (jsonDataCollection.Count <= 0)
                 {
@@ -135,7 +133,7 @@ namespace DalsaNor.Views
                         ppointsDist = ppointsDist * 1000;
                         if (GlobalVariables.IsGeoFencingCheck == "Y")
                         {
-                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
+                            if (ppointsDist <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
                             {
                                 GlobalVariables.AuthPunch = "OK";
                                 GlobalVariables.LocID = jsonDataCollection[i].LocationId;
@@ -571,9 +569,7 @@ namespace DalsaNor.Views
                 HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetinsPunchInfo", content);
                 string val = await response.Content.ReadAsStringAsync();
 
-                string r = val;
-
-                List<PunchDataInfo> jsonDataCollection = JsonConvert.DeserializeObject<List<PunchDataInfo>>(r);
+                List<PunchDataInfo> jsonDataCollection = JsonConvert.DeserializeObject<List<PunchDataInfo>>(val);
                 if (jsonDataCollection.Count != 0)
                 {
                     PunchList.ItemsSource=jsonDataCollection;

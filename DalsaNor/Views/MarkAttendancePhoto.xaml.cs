@@ -64,11 +64,9 @@ namespace DalsaNor.Views
                 string result = await response.Content.ReadAsStringAsync();
 
                 GlobalVariables.str = response.ToString();
-                string jsonDataz = result;
+                var jsonDataCollection = JsonConvert.DeserializeObject<List<EmpLocation>>(result);
 
-                var jsonDataCollection = JsonConvert.DeserializeObject<List<EmpLocation>>(jsonDataz);
-
-                if (jsonDataCollection.Count <= 0 && jsonDataCollection.Count <= 0)
+                if (jsonDataCollection.Count <= 0)
                 {
                     if (chkauth.IsVisible && chkauth.IsChecked == true)
                     {
@@ -109,14 +107,13 @@ namespace DalsaNor.Views
                         HttpContent cs1 = new StringContent(content1, Encoding.UTF8, "application/json");
                         HttpClient cl1 = new HttpClient();
                         HttpResponseMessage resp1 = await cl1.PostAsync(GlobalVariables.ApiUrl + "/SaveAtt_Distance", cs1);
-                        string rsltp = await resp1.Content.ReadAsStringAsync();
-                        GlobalVariables.strRES = rsltp;
+                        GlobalVariables.strRES = await resp1.Content.ReadAsStringAsync();
                         System.Threading.Thread.Sleep(100);
                         ppointsDist = ppointsDist * 1000;
 
                         if (GlobalVariables.IsGeoFencingCheck == "Y")
                         {
-                            if (Convert.ToDouble(ppointsDist) <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
+                            if (ppointsDist <= Convert.ToDouble(jsonDataCollection[i].DCLM_Radious, CultureInfo.InvariantCulture))
                             {
                                 GlobalVariables.AuthPunch = "OK";
                                 GlobalVariables.LocID = jsonDataCollection[i].LocationId;
@@ -149,7 +146,6 @@ namespace DalsaNor.Views
                 obe.ErrorDesc = e.Message.ToString();
                 obe.CreatedDate = DateTime.Now;
 
-                new HttpClient();
                 HttpContent errcontent = new StringContent(JsonConvert.SerializeObject(obe));
                 errcontent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
 
@@ -259,7 +255,6 @@ namespace DalsaNor.Views
                 obe.ErrorDesc = fnsEx.Message.ToString();
                 obe.CreatedDate = DateTime.Now;
 
-                new HttpClient();
                 HttpContent errcontent = new StringContent(JsonConvert.SerializeObject(obe));
                 errcontent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             }
@@ -273,7 +268,6 @@ namespace DalsaNor.Views
                 obe.ErrorDesc = pEx.Message.ToString();
                 obe.CreatedDate = DateTime.Now;
 
-                new HttpClient();
                 HttpContent errcontent = new StringContent(JsonConvert.SerializeObject(obe));
                 errcontent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             }
@@ -286,7 +280,6 @@ namespace DalsaNor.Views
                 obe.ErrorDesc = ex.Message.ToString();
                 obe.CreatedDate = DateTime.Now;
 
-                new HttpClient();
                 HttpContent errcontent = new StringContent(JsonConvert.SerializeObject(obe));
                 errcontent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             }
@@ -394,8 +387,7 @@ namespace DalsaNor.Views
                 HttpContent cs = new StringContent(content, Encoding.UTF8, "application/json");
                 HttpClient cl = new HttpClient();
                 HttpResponseMessage resp = await cl.PostAsync(GlobalVariables.ApiUrl + "/insPunchInfo", cs);
-                string rslt = await resp.Content.ReadAsStringAsync();
-                GlobalVariables.strRES = rslt;
+                GlobalVariables.strRES = await resp.Content.ReadAsStringAsync();
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
@@ -469,8 +461,7 @@ namespace DalsaNor.Views
                 HttpContent cs = new StringContent(content, Encoding.UTF8, "application/json");
                 HttpClient cl = new HttpClient();
                 HttpResponseMessage resp = await cl.PostAsync(GlobalVariables.ApiUrl + "/insPunchInfo_Unauthorized", cs);
-                string rslt = await resp.Content.ReadAsStringAsync();
-                GlobalVariables.strRES = rslt;
+                GlobalVariables.strRES = await resp.Content.ReadAsStringAsync();
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("{", "");
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("}", "");
                 GlobalVariables.strRES = GlobalVariables.strRES.Replace("\"", string.Empty);
@@ -589,12 +580,11 @@ namespace DalsaNor.Views
                 System.IO.BinaryReader reader = new System.IO.BinaryReader(_mediaFile.GetStream());
                 byte[] photoByte = reader.ReadBytes((int)_mediaFile.GetStream().Length);
                 string b64Photo = Convert.ToBase64String(photoByte, 0, photoByte.Length);
-                var jasonData = new ClsPunchPhoto();
-                jasonData.Paycode = GlobalVariables.UserPaycode;
-                jasonData.Photostr = b64Photo;
+                var punchPhoto = new ClsPunchPhoto();
+                punchPhoto.Paycode = GlobalVariables.UserPaycode;
+                punchPhoto.Photostr = b64Photo;
 
-                new HttpClient();
-                HttpContent content = new StringContent(JsonConvert.SerializeObject(jasonData));
+                HttpContent content = new StringContent(JsonConvert.SerializeObject(punchPhoto));
                 content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             }
             catch (Exception ex)
@@ -611,13 +601,11 @@ namespace DalsaNor.Views
             try
             {
                 HttpContent con = new StringContent(JsonConvert.SerializeObject(new EmployeeMaster { EMPM_PayCode = GlobalVariables.UserPaycode }), Encoding.UTF8, "application/json");
-                HttpClient clien = new HttpClient();
-                HttpResponseMessage respe = await clien.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", con);
-                string rsk = await respe.Content.ReadAsStringAsync();
+                HttpClient client = new HttpClient();
+                HttpResponseMessage response = await client.PostAsync(GlobalVariables.ApiUrl + "/GetEmployee", con);
+                string result = await response.Content.ReadAsStringAsync();
 
-                var jsondaZ = rsk;
-
-                var jsonData = JsonConvert.DeserializeObject<List<EmployeeMaster>>(jsondaZ);
+                var jsonData = JsonConvert.DeserializeObject<List<EmployeeMaster>>(result);
 
                 if (jsonData.Count !=0)
                 {
@@ -660,8 +648,7 @@ namespace DalsaNor.Views
                 HttpResponseMessage resp = await cl.PostAsync(GlobalVariables.ApiUrl + "/GetinsPunchInfo", cs);
                 string rslt = await resp.Content.ReadAsStringAsync();
 
-                var jsondaZ = rslt;
-                var jsonData = JsonConvert.DeserializeObject<List<PunchDataInfo>>(jsondaZ);
+                var jsonData = JsonConvert.DeserializeObject<List<PunchDataInfo>>(rslt);
 
                 if (jsonData.Count != 0)
                 {
