@@ -87,8 +87,7 @@ namespace DalsaNor.Views
 
                 // This keeps the response's description text in a shared global for use elsewhere.
                 GlobalVariables.str = response.ToString();
-                List<ClsAttCalender> lstAttendance = new List<ClsAttCalender>();
-                lstAttendance = JsonConvert.DeserializeObject<List<ClsAttCalender>>(jsonString);
+                List<ClsAttCalender> lstAttendance = JsonConvert.DeserializeObject<List<ClsAttCalender>>(jsonString);
 
                 // An empty reply clears the cells of the previously shown month and draws none.
                 if (lstAttendance.Count == 0)
@@ -97,8 +96,7 @@ namespace DalsaNor.Views
                     return;
                 }
 
-                // Month.ToString("00") parsed back to an int returns the same month number.
-                int dayofMonth = DayInMonth(Convert.ToInt32(Month.ToString("00")), Convert.ToInt32(year));
+                int dayofMonth = DayInMonth(Month, Convert.ToInt32(year));
                 string WeekName = Convert.ToDateTime(firstdate, CultureInfo.InvariantCulture).DayOfWeek.ToString();
                 // c1 is the index of the next entry in lstAttendance. It advances once for each
                 // date cell across rows 1 to 6.
@@ -547,11 +545,9 @@ namespace DalsaNor.Views
                 {
                     return;
                 }
-                List<ClsAttSummary> lstclsAttSummary = new List<ClsAttSummary>();
-
                 // The list is bound as the service returned it. The XAML template binds each entry's
                 // counts by property name.
-                lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonString);
+                List<ClsAttSummary> lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsAttSummary>>(jsonString);
                 SummaryList.ItemsSource = lstclsAttSummary;
             }
             catch (Exception ex)
@@ -611,12 +607,10 @@ namespace DalsaNor.Views
                 HttpClient hc = new HttpClient();
                 var response = await hc.PostAsync(GlobalVariables.ApiUrl + "/GetEmployeerRoster", stringContent);
                 string jsonString = await response.Content.ReadAsStringAsync();
-                List<ClsEmpRoster> lstclsAttSummary = new List<ClsEmpRoster>();
-
-                lstclsAttSummary = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(jsonString);
+                List<ClsEmpRoster> lstEmpRoster = JsonConvert.DeserializeObject<List<ClsEmpRoster>>(jsonString);
                 // Each entry's date is shown through DateToStringConverter, as set in the page
                 // resources.
-                AttDetailList.ItemsSource = lstclsAttSummary;
+                AttDetailList.ItemsSource = lstEmpRoster;
             }
             catch (Exception ex)
             {

@@ -92,9 +92,7 @@ namespace DalsaNor.Views
                 string FirstOfMonth = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime("01/" + mmm + "/" + strYear, CultureInfo.InvariantCulture));
                 string LastOfMonth = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).AddMonths(1).AddDays(-1));
 
-                // Formatting the month with "00" and parsing it back leaves the number unchanged,
-                // so 3 stays 3.
-                int TotalDaysInMonth = DayInMonth(Convert.ToInt32((strMonth).ToString("00")), Convert.ToInt32(strYear));
+                int TotalDaysInMonth = DayInMonth(strMonth, Convert.ToInt32(strYear));
                 string LastDate = String.Format(CultureInfo.InvariantCulture, "{0:dd-MMM-yyyy}", Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).AddDays(TotalDaysInMonth - 1));
 
                 string dow = Convert.ToDateTime(FirstOfMonth, CultureInfo.InvariantCulture).DayOfWeek.ToString();

@@ -37,9 +37,8 @@ namespace DalsaNor.Views
                 var response = await new HttpClient().PostAsync(Uri, content);
                 var responsestring = await response.Content.ReadAsStringAsync();
 
-                List<EmployeeMaster> lstEmpMaster = new List<EmployeeMaster>();
                 // A null or empty response body yields null, which clears the list.
-                lstEmpMaster = JsonConvert.DeserializeObject<List<EmployeeMaster>>(responsestring);
+                List<EmployeeMaster> lstEmpMaster = JsonConvert.DeserializeObject<List<EmployeeMaster>>(responsestring);
                 LvEmpDetailList.ItemsSource = lstEmpMaster;
             }
             catch (Exception ex)

@@ -38,19 +38,19 @@ namespace DalsaNor.Views
         {
             if (e.Element is Label)
             {
-                Label @lbl = (Label)e.Element;
-                if (@lbl.Text == "Holiday")
+                Label lbl = (Label)e.Element;
+                if (lbl.Text == "Holiday")
                 {
-                    @lbl.BackgroundColor = Color.DarkSeaGreen;
+                    lbl.BackgroundColor = Color.DarkSeaGreen;
                 }
-                else if (@lbl.Text == "Absent")
+                else if (lbl.Text == "Absent")
                 {
-                    @lbl.BackgroundColor = Color.Red;
-                    @lbl.TextColor = Color.White;
+                    lbl.BackgroundColor = Color.Red;
+                    lbl.TextColor = Color.White;
                 }
-                else if (@lbl.Text == "Present")
+                else if (lbl.Text == "Present")
                 {
-                    @lbl.BackgroundColor = Color.Green;
+                    lbl.BackgroundColor = Color.Green;
                 }
             }
         }
@@ -73,8 +73,7 @@ namespace DalsaNor.Views
 
                     var response = await client.GetAsync(url);
                     string result = await response.Content.ReadAsStringAsync();
-                    List<ClsAttendCalendar> lstAttenDay = new List<ClsAttendCalendar>();
-                    lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
+                    List<ClsAttendCalendar> lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
                     // The labels of an earlier appearance go before the month is drawn again.
                     AttCalenderGrid.Children.Clear();
                     // 1-based position in the returned list. Every read uses vDayOfMonth - 1 and
@@ -165,8 +164,7 @@ namespace DalsaNor.Views
 
                     var response = await client.GetAsync(url);
                     string result = await response.Content.ReadAsStringAsync();
-                    List<ClsAttendCalendar> lstAttenDay = new List<ClsAttendCalendar>();
-                    lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
+                    List<ClsAttendCalendar> lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
                     // Setting ItemsSource replaces the previous month's rows. If the request
                     // throws, the old rows stay and an alert says so.
                     SummaryList.ItemsSource = lstAttenDay;
@@ -197,8 +195,7 @@ namespace DalsaNor.Views
 
                     var response = await client.GetAsync(url);
                     string result = await response.Content.ReadAsStringAsync();
-                    List<ClsAttendCalendar> lstAttenDay = new List<ClsAttendCalendar>();
-                    lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
+                    List<ClsAttendCalendar> lstAttenDay = JsonConvert.DeserializeObject<List<ClsAttendCalendar>>(result);
                     AttDetailList.ItemsSource = lstAttenDay;
 
                 }

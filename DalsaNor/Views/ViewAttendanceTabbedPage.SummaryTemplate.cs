@@ -24,7 +24,7 @@ namespace DalsaNor.Views
             // Template for one summary row. Each call of the factory builds a new Grid and labels,
             // so every cell owns its own views. The value bindings resolve against the item bound
             // to the cell, not the page's view model.
-            var track1 = new DataTemplate(() =>
+            var summaryTemplate = new DataTemplate(() =>
             {
                 // Captions take 0.7 and values 0.3 of the width. For example, on a 400-unit-wide
                 // row that is 280 for captions and 120 for values. Children placed below the
@@ -191,7 +191,7 @@ namespace DalsaNor.Views
 
                 return cell;
             });
-            SummaryList.ItemTemplate = track1;
+            SummaryList.ItemTemplate = summaryTemplate;
 
 
 

@@ -14,7 +14,6 @@ namespace DalsaNor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewAttendanceTabbedPage : TabbedPage
     {
-        List<CalenderDay> calenderDaysList;
         public ViewAttendanceTabbedPage()
         {
             InitializeComponent();
@@ -113,7 +112,7 @@ namespace DalsaNor.Views
                     else
                     {
                         AttCalenderGrid.IsVisible = true;
-                        int totalDay = DayInMonth(Convert.ToInt32(Month.ToString("00")), Convert.ToInt32(year));
+                        int totalDay = DayInMonth(Month, Convert.ToInt32(year));
                         string dt = Convert.ToDateTime(firstdate, CultureInfo.InvariantCulture).DayOfWeek.ToString();
                         int id = 0;
                         int WeekNum = Weeknum(dt);
