@@ -42,7 +42,7 @@ namespace DalsaNor.Views
             var packageName = AppInfo.PackageName;
             var versionString = AppInfo.VersionString;
             var build = AppInfo.BuildString;
-            lblversion.Text = "App Version :-" + versionString.ToString();
+            lblversion.Text = "App Version :-" + versionString;
 
             lblBuild.Text = "Build No :-" + build;
 

@@ -78,7 +78,7 @@ namespace DalsaNor.Views
                     lblLong.Text = location.Longitude.ToString().Trim();
                     // Date and time are joined with no separator, giving text such as
                     // "05-Mar-202414:30:00".
-                    lblDate.Text = Convert.ToDateTime(DateTime.Now).ToString("dd-MMM-yyyy") + Convert.ToDateTime(DateTime.Now).ToString("HH:mm:ss");
+                    lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy") + DateTime.Now.ToString("HH:mm:ss");
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace DalsaNor.Views
                         //Getting Method Get Last Known Location
                         lblLat.Text = location.Latitude.ToString().Trim();
                         lblLong.Text = location.Longitude.ToString().Trim();
-                        lblDate.Text = Convert.ToDateTime(DateTime.Now).ToString("dd-MMM-yyyy") + Convert.ToDateTime(DateTime.Now).ToString("HH:mm:ss");
+                        lblDate.Text = DateTime.Now.ToString("dd-MMM-yyyy") + DateTime.Now.ToString("HH:mm:ss");
                     }
                 }
             }
@@ -123,9 +123,8 @@ namespace DalsaNor.Views
                     // alert.
                     position = await locator.GetPositionAsync(TimeSpan.FromSeconds(2), null, true);
                     var lat = position.Latitude;
-                    var @long = position.Longitude;
-                    Xamarin.Forms.Maps.Position locationdetails = new Xamarin.Forms.Maps.Position();
-                    locationdetails = new Xamarin.Forms.Maps.Position(lat, @long);
+                    var lng = position.Longitude;
+                    Xamarin.Forms.Maps.Position locationdetails = new Xamarin.Forms.Maps.Position(lat, lng);
                     var approximateLocations = await new Geocoder().GetAddressesForPositionAsync(locationdetails);
                     lblAddress.Text = "";
                     int i = 0;
