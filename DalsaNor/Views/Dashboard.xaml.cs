@@ -18,8 +18,8 @@ namespace DalsaNor.Views
         public Dashboard()
         {
             InitializeComponent();
-            // Routes are registered on every construction of this page; Shell rejects a duplicate
-            // route name, so creating a second Dashboard would throw here.
+            // Routes are registered on every construction of this page; registering a route again
+            // for the same page type is allowed, so a second Dashboard (after a new login) does not throw.
             Routing.RegisterRoute(nameof(Dashboard), typeof(Dashboard));
             Routing.RegisterRoute(nameof(Profile), typeof(Profile));
             Routing.RegisterRoute(nameof(AttendancePage), typeof(AttendancePage));
