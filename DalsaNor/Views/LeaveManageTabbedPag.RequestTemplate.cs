@@ -9,7 +9,6 @@ namespace DalsaNor.Views
         private sealed partial class PunchRequestTemplate
         {
             internal LeaveManageTabbedPag root;
-            internal object[] parentValues;
 
             /// <summary>
             /// Builds the list row for one punch request; each call returns a fresh ViewCell, so

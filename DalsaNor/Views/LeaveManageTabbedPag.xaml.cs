@@ -141,7 +141,6 @@ namespace DalsaNor.Views
 
             var balanceTemplateLoader = new LeaveBalanceTemplate { root = this };
             var balanceTemplate = new DataTemplate(balanceTemplateLoader.LoadDataTemplate);
-            balanceTemplateLoader.parentValues = new object[] { balanceTemplate, MyLeaveBalList, balanceStack, balanceFrame, balancePage, this };
             MyLeaveBalList.ItemTemplate = balanceTemplate;
 
             balanceStack.Children.Add(MyLeaveBalList);
@@ -267,7 +266,6 @@ namespace DalsaNor.Views
 
             var statusTemplateLoader = new LeaveStatusTemplate { root = this };
             var statusTemplate = new DataTemplate(statusTemplateLoader.LoadDataTemplate);
-            statusTemplateLoader.parentValues = new object[] { statusTemplate, LvStatusList, statusListStack, statusListFrame, statusStack, statusPage, this };
             LvStatusList.ItemTemplate = statusTemplate;
 
             statusListStack.Children.Add(LvStatusList);
@@ -401,7 +399,6 @@ namespace DalsaNor.Views
 
             var requestTemplateLoader = new PunchRequestTemplate { root = this };
             var requestTemplate = new DataTemplate(requestTemplateLoader.LoadDataTemplate);
-            requestTemplateLoader.parentValues = new object[] { requestTemplate, PunchRequestList, requestListStack, requestListFrame, requestStack, requestOuterFrame, LeaveRequest, this };
             PunchRequestList.ItemTemplate = requestTemplate;
 
             requestListStack.Children.Add(PunchRequestList);
@@ -636,7 +633,6 @@ namespace DalsaNor.Views
         private sealed class LeaveBalanceTemplate
         {
             internal LeaveManageTabbedPag root;
-            internal object[] parentValues;
 
             internal object LoadDataTemplate()
             {
@@ -650,7 +646,6 @@ namespace DalsaNor.Views
         private sealed class LeaveStatusTemplate
         {
             internal LeaveManageTabbedPag root;
-            internal object[] parentValues;
 
             internal object LoadDataTemplate()
             {
