@@ -19,7 +19,8 @@ namespace DalsaNor.Views
         {
             InitializeComponent();
             // Routes are registered on every construction of this page; registering a route again
-            // for the same page type is allowed, so a second Dashboard (after a new login) does not throw.
+            // for the same page type is allowed, so a second Dashboard (after a new login) does
+            // not throw.
             Routing.RegisterRoute(nameof(Dashboard), typeof(Dashboard));
             Routing.RegisterRoute(nameof(Profile), typeof(Profile));
             Routing.RegisterRoute(nameof(AttendancePage), typeof(AttendancePage));
